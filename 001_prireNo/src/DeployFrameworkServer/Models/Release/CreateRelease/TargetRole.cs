@@ -1,0 +1,6 @@
+namespace prireNo.Models;
+
+public class TargetRole
+{
+    public string Name { get; set; }
+}

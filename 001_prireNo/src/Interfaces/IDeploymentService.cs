@@ -1,0 +1,7 @@
+namespace prireNo.Interfaces
+{
+    public interface IDeploymentService
+    {
+        Task TryExecuteDeployment(int deploymentTaskId, CancellationToken cancellationToken = default);
+    }
+}
