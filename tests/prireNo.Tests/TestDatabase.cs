@@ -1,0 +1,42 @@
+using Microsoft.EntityFrameworkCore;
+using Npgsql;
+using prireNo.Data.Models;
+
+namespace prireNo.Tests;
+
+/// <summary>
+/// A database of its own for one test class on the test PostgreSQL server (stubs/postgres.sh), dropped at the end.
+/// </summary>
+public sealed class TestDatabase : IDisposable
+{
+    private const string Server = "Host=127.0.0.1;Port=5432;Username=pelvaria;Password=pelvaria";
+
+    private readonly string name;
+
+    public TestDatabase(string name)
+    {
+        this.name = name;
+        ConnectionString = $"{Server};Database={name}";
+        Drop();
+    }
+
+    public string ConnectionString { get; }
+
+    public pelvariaContext CreateContext()
+    {
+        var options = new DbContextOptionsBuilder<pelvariaContext>();
+        options.UseSqlServer(ConnectionString);
+        return new pelvariaContext(options.Options);
+    }
+
+    public void Dispose() => Drop();
+
+    private void Drop()
+    {
+        NpgsqlConnection.ClearAllPools();
+        using var connection = new NpgsqlConnection($"{Server};Database=postgres");
+        connection.Open();
+        using var command = new NpgsqlCommand($"DROP DATABASE IF EXISTS \"{name}\" WITH (FORCE)", connection);
+        command.ExecuteNonQuery();
+    }
+}
