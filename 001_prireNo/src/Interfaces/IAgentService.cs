@@ -1,7 +1,5 @@
 using prireNo.Data.Models;
-using prireNo.Data.Models.Operational;
 using prireNo.Models.Process;
-using prireNo.Services.Deployment.Models;
 
 namespace prireNo.Interfaces
 {

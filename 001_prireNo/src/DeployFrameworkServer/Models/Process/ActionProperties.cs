@@ -1,4 +1,3 @@
-using prireNo.Models.Execution;
 
 namespace prireNo.Models.Process;
 

@@ -30,6 +30,19 @@ namespace prireNo.Models.CertificateLibrary
         public List<CertificateInfo> CertificateChain { get; set; } = new();
     }
 
+    public class CertificateInfo
+    {
+        public int Version { get; set; }
+        public string SerialNumber { get; set; }
+        public string SignatureAlgorithm { get; set; }
+        public DateTimeOffset NotBefore { get; set; }
+        public DateTimeOffset NotAfter { get; set; }
+        public string SubjectName { get; set; }
+        public string IssuerName { get; set; }
+        public string Thumbprint { get; set; }
+        public List<string> SubjectAlternativeNames { get; set; } = new();
+    }
+
     public class CertificateValidity
     {
         public DateTimeOffset NotBefore { get; set; }

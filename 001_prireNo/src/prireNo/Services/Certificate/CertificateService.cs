@@ -19,6 +19,9 @@ namespace prireNo.Services.Certificate
 {
     public class CertificateService
     {
+        // Off Windows the machine store is read-only, so the server keeps its certificate in the user's store.
+        private static readonly StoreLocation Location = OperatingSystem.IsWindows() ? StoreLocation.LocalMachine : StoreLocation.CurrentUser;
+
         public X509Certificate2 GenerateCertificate(string subject)
         {
             // Generating Random Numbers  
@@ -81,7 +84,7 @@ namespace prireNo.Services.Certificate
 
         public void SaveCertificate(X509Certificate2 certificate)
         {
-            var store = new X509Store("pelvaRia", StoreLocation.LocalMachine);
+            var store = new X509Store("pelvaRia", Location);
             store.Open(OpenFlags.MaxAllowed);
             store.Add(certificate);
             store.Close();
@@ -89,8 +92,15 @@ namespace prireNo.Services.Certificate
 
         public X509Certificate2? LoadCertificate(string subject)
         {
-            var store = new X509Store("pelvaRia", StoreLocation.LocalMachine);
-            store.Open(OpenFlags.OpenExistingOnly);
+            var store = new X509Store("pelvaRia", Location);
+            try
+            {
+                store.Open(OpenFlags.OpenExistingOnly);
+            }
+            catch (CryptographicException)
+            {
+                return null; // the store does not exist before the first certificate is saved
+            }
 
             if (store.IsOpen)
             {
@@ -139,7 +149,7 @@ namespace prireNo.Services.Certificate
         {
             try
             {
-                var store = new X509Store("pelvaRia", StoreLocation.LocalMachine);
+                var store = new X509Store("pelvaRia", Location);
                 store.Open(OpenFlags.OpenExistingOnly);
 
                 if (store.IsOpen)

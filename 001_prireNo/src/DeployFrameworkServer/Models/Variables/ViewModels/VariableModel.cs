@@ -5,6 +5,15 @@ public class ProjectVariables
     public List<VariableModel>? Variables { get; set; }
 }
 
+public class VariableModel
+{
+    public string? Id { get; set; }
+    public string? Name { get; set; }
+    public string? Description { get; set; }
+    public string? Type { get; set; }
+    public List<VariableValueModel>? Values { get; set; }
+}
+
 public class VariableValueModel
 {
     public string? Id { get; set; }

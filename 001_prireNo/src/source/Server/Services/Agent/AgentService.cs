@@ -1,4 +1,4 @@
-using prireNo.Agent;
+using static prireNo.Agent;
 using prireNo.Data.Models;
 using prireNo.Interfaces;
 using prireNo.Models.Process;
