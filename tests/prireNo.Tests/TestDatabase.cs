@@ -13,6 +13,12 @@ public sealed class TestDatabase : IDisposable
 
     private readonly string name;
 
+    static TestDatabase()
+    {
+        // as UseSqlServer does; it must be set before this class first uses Npgsql
+        AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
+    }
+
     public TestDatabase(string name)
     {
         this.name = name;

@@ -33,6 +33,8 @@ using Microsoft.Extensions.Configuration.Json;
 using Microsoft.Extensions.Http;
 using System.Net.Sockets;
 using System.Net.Http;
+using Environment = System.Environment;
+using Task = System.Threading.Tasks.Task;
 
 namespace prireNo
 {
@@ -685,7 +687,7 @@ namespace prireNo
                     })
                     .ConfigureWebHostDefaults(webBuilder =>
                     {
-                        webBuilder.UseHttpSys(options =>
+                        if (OperatingSystem.IsWindows()) webBuilder.UseHttpSys(options =>
                             {
                                 // Schemes = None keeps HttpSys from interpreting the Authorization
                                 // header itself (Negotiate/NTLM/Kerberos); authentication is left

@@ -3,6 +3,7 @@ using Microsoft.EntityFrameworkCore;
 using prireNo.Data.Models;
 using prireNo.Data.Models.Logs;
 using prireNo.Interfaces;
+using Task = System.Threading.Tasks.Task;
 
 namespace prireNo.BackgroundWorkers.AuditLogArchive
 {

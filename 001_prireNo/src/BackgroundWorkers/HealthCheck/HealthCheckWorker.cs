@@ -1,6 +1,5 @@
 using System.Text.Json;
-using Agent;
-using prireNo.Configuration;
+using static prireNo.Agent;
 using prireNo.Data.Models;
 using prireNo.Data.Models.Logs;
 using prireNo.Interfaces;

@@ -5,6 +5,7 @@ using Microsoft.Extensions.Caching.Memory;
 using System;
 using System.Text.Json;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace prireNo.Services.MaintenanceMode
 {

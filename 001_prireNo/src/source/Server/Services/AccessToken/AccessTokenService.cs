@@ -27,7 +27,7 @@ public class AccessTokenService : IAccessTokenService
         Db = context;
     }
 
-    public async Task<(PersonalAccessToken token, string rawToken)> CreateAsync(
+    public async Task<(PersonalAccessToken Token, string RawToken)> CreateAsync(
         string userId,
         string name,
         DateTimeOffset? expiresAt)
