@@ -1,7 +1,12 @@
 // Stand-in for Microsoft.EntityFrameworkCore.SqlServer: this machine has no SQL Server, so UseSqlServer hands on
 // to PostgreSQL through Npgsql. The model's T-SQL (bracketed identifiers, CHARINDEX, string '+') is made to run
 // there: brackets become double quotes, and every migration first creates charindex() and a text + text operator.
+// SQL Server's SERIALIZABLE transactions wait on each other's locks, where PostgreSQL's abort one of them: here they
+// run one at a time under a transaction-scoped advisory lock instead.
+using System.Data;
+using System.Data.Common;
 using System.Text.RegularExpressions;
+using Microsoft.EntityFrameworkCore.Diagnostics;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Migrations.Operations;
@@ -18,7 +23,38 @@ public static class SqlServerDbContextOptionsExtensions
         // SQL Server's datetime2 keeps the value as given; Npgsql's legacy timestamp behaviour does the same.
         AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
         return optionsBuilder.UseNpgsql(connectionString)
-            .ReplaceService<IMigrationsSqlGenerator, TransactSqlMigrationsSqlGenerator>();
+            .ReplaceService<IMigrationsSqlGenerator, TransactSqlMigrationsSqlGenerator>()
+            .AddInterceptors(new SerializableTransactionInterceptor());
+    }
+}
+
+public class SerializableTransactionInterceptor : DbTransactionInterceptor
+{
+    private const string Lock = "SELECT pg_advisory_xact_lock(7294511)";
+
+    public override InterceptionResult<DbTransaction> TransactionStarting(
+        DbConnection connection, TransactionStartingEventData eventData, InterceptionResult<DbTransaction> result)
+    {
+        if (eventData.IsolationLevel != IsolationLevel.Serializable) return result;
+        var transaction = connection.BeginTransaction(IsolationLevel.ReadCommitted);
+        using var command = connection.CreateCommand();
+        command.Transaction = transaction;
+        command.CommandText = Lock;
+        command.ExecuteNonQuery();
+        return InterceptionResult<DbTransaction>.SuppressWithResult(transaction);
+    }
+
+    public override async ValueTask<InterceptionResult<DbTransaction>> TransactionStartingAsync(
+        DbConnection connection, TransactionStartingEventData eventData, InterceptionResult<DbTransaction> result,
+        CancellationToken cancellationToken = default)
+    {
+        if (eventData.IsolationLevel != IsolationLevel.Serializable) return result;
+        var transaction = await connection.BeginTransactionAsync(IsolationLevel.ReadCommitted, cancellationToken);
+        await using var command = connection.CreateCommand();
+        command.Transaction = transaction;
+        command.CommandText = Lock;
+        await command.ExecuteNonQueryAsync(cancellationToken);
+        return InterceptionResult<DbTransaction>.SuppressWithResult(transaction);
     }
 }
 
