@@ -40,13 +40,16 @@ public class Startup
 
     public IConfiguration Configuration { get; }
 
-    /// <summary>Logs to the console and the rolling server log file until the host's logger takes over.</summary>
+    /// <summary>
+    /// Logs to standard error and the rolling server log file until the host's logger takes over; standard output
+    /// stays clean for the command-line switches that print a key there.
+    /// </summary>
     public static void ConfigureBootstrapLogger()
     {
         Log.Logger = new LoggerConfiguration()
             .MinimumLevel.Information()
             .MinimumLevel.Override("Microsoft", Serilog.Events.LogEventLevel.Warning)
-            .WriteTo.Console()
+            .WriteTo.Console(standardErrorFromLevel: Serilog.Events.LogEventLevel.Verbose)
             .WriteTo.File(LogFilePath, rollingInterval: RollingInterval.Day)
             .CreateBootstrapLogger();
     }
