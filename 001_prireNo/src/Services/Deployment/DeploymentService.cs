@@ -533,10 +533,7 @@ public class DeploymentService : IDeploymentService
     }
 
     private static string Decrypt(Run run, string encryptedWithIv)
-    {
-        var parts = encryptedWithIv.Split('|');
-        return new EncryptionService(Convert.FromBase64String(run.MasterKey.Value)).Decrypt(parts[0], parts[1]);
-    }
+        => Controllers.SettingsController.DecryptField(new EncryptionService(Convert.FromBase64String(run.MasterKey.Value)), encryptedWithIv);
 
     private static bool Record(TaskLogEntry log, bool success, string errorMessage, params string[] messages)
     {
