@@ -9,7 +9,7 @@ namespace prireNo.Tests;
 /// </summary>
 public sealed class TestDatabase : IDisposable
 {
-    private const string Server = "Host=127.0.0.1;Port=5432;Username=pelvaria;Password=pelvaria";
+    private const string Server = "Server=127.0.0.1;Port=5432;User Id=pelvaria;Password=pelvaria";
 
     private readonly string name;
 
