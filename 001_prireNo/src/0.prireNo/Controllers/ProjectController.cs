@@ -11,10 +11,10 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
-using OpenIddict.Abstractions;
 using System.Security.Claims;
 using Project = prireNo.Data.Models.Project;
 using Process = prireNo.Data.Models.Process;
+using Task = System.Threading.Tasks.Task;
 
 namespace prireNo.Controllers;
 
@@ -234,7 +234,7 @@ public class ProjectController : ControllerBase
 
         var fileBytes = await System.IO.File.ReadAllBytesAsync(fullPath);
 
-        return File(fileBytes, "image/jpeg");
+        return File(fileBytes, fullPath.EndsWith(".png") ? "image/png" : "image/jpeg");
     }
 
     /// <summary>
@@ -279,11 +279,8 @@ public class ProjectController : ControllerBase
         if (updatedModel.UseDefaultLogo)
         {
             existingProject.Logo = null;
-            await _context.SaveChangesAsync();
-            return Ok();
         }
-
-        if (updatedModel.LogoFile != null)
+        else if (updatedModel.LogoFile != null)
         {
             //
             // validate
@@ -294,14 +291,16 @@ public class ProjectController : ControllerBase
 
                 if (!MediaFormatAnalysisService.IsSupportedMediaFormat(memoryStream, out string extension))
                 {
-                    return ValidationProblem(nameof(updatedModel.LogoFile), "Only JPG and PNG media types are allowed.");
+                    ModelState.AddModelError(nameof(updatedModel.LogoFile), "Only JPG and PNG media types are allowed.");
+                    return ValidationProblem(ModelState);
                 }
 
                 var mediaId = Guid.NewGuid().ToString() + "." + extension;
                 // if this file is already registered, something went wrong, skip it
                 if (_context.Projects.Any(x => x.Logo == mediaId))
                 {
-                    return ValidationProblem(nameof(updatedModel.LogoFile), "pelvaRia could not process this file.");
+                    ModelState.AddModelError(nameof(updatedModel.LogoFile), "pelvaRia could not process this file.");
+                    return ValidationProblem(ModelState);
                 }
 
                 // store in filesystem
@@ -310,7 +309,8 @@ public class ProjectController : ControllerBase
 
                 if (folder == null)
                 {
-                    return ValidationProblem(nameof(updatedModel.LogoFile), "pelvaRia could not process this file. Invalid media storage path.");
+                    ModelState.AddModelError(nameof(updatedModel.LogoFile), "pelvaRia could not process this file. Invalid media storage path.");
+                    return ValidationProblem(ModelState);
                 }
 
                 bool isSaved = false;
@@ -318,7 +318,8 @@ public class ProjectController : ControllerBase
 
                 if (!isSaved)
                 {
-                    return ValidationProblem(nameof(updatedModel.LogoFile), "We could not process this file. Please try again in a few minutes.");
+                    ModelState.AddModelError(nameof(updatedModel.LogoFile), "We could not process this file. Please try again in a few minutes.");
+                    return ValidationProblem(ModelState);
                 }
 
                 // Set logo to new projects to media id

@@ -258,8 +258,8 @@ public class LibraryVariableSetController : ControllerBase
 		await _auditLog.LogAsync(
 			"Created",
 			"LibraryVariableSet",
-			recordId: set.Id.ToString(),
-			recordName: set.Name,
+			entityId: set.Id.ToString(),
+			entityName: set.Name,
 			new { NewValues = new { set.Name, set.Description, Variables = MaskSensitiveValues(variables) } });
 
 		// Mask sensitive values in the response
@@ -373,8 +373,8 @@ public class LibraryVariableSetController : ControllerBase
 		await _auditLog.LogAsync(
 			"Updated",
 			"LibraryVariableSet",
-			recordId: set.Id.ToString(),
-			recordName: set.Name,
+			entityId: set.Id.ToString(),
+			entityName: set.Name,
 			new
 			{
 				OldValues = oldSnapshot,
@@ -449,8 +449,8 @@ public class LibraryVariableSetController : ControllerBase
 		await _auditLog.LogAsync(
 			"Deleted",
 			"LibraryVariableSet",
-			recordId: id.ToString(),
-			recordName: set.Name,
+			entityId: id.ToString(),
+			entityName: set.Name,
 			new { OldValues = new { set.Name, set.Description } });
 
 		return NoContent();
