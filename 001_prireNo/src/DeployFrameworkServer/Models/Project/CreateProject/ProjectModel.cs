@@ -7,10 +7,10 @@ public class ProjectModel
     public int Id { get; set; }
 
     [Required(ErrorMessage = "Project name is required.")]
-    [MaxLength(50, ErrorMessage = "Project name should be at most 50 characters long.", ErrorMessageResourceName = "Name")]
+    [MaxLength(50, ErrorMessage = "Project name should be at most 50 characters long.")]
     public string? Name { get; set; }
 
-    [MaxLength(50, ErrorMessage = "Project description should be at most 50 characters long.", ErrorMessageResourceName = "Description")]
+    [MaxLength(50, ErrorMessage = "Project description should be at most 50 characters long.")]
     public string? Description { get; set; }
 
     public int ProjectGroupId { get; set; }
