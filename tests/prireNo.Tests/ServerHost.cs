@@ -26,7 +26,11 @@ public sealed class ServerHost : WebApplicationFactory<Program>
     {
         builder.ConfigureAppConfiguration((_, configuration) => configuration.AddInMemoryCollection(new Dictionary<string, string?>
         {
-            ["ConnectionStrings:pelvaRia"] = Database.ConnectionString
+            ["ConnectionStrings:pelvaRia"] = Database.ConnectionString,
+            // as the first start generates it: a DPAPI-protected AES-256 key
+            ["MasterKey"] = Convert.ToBase64String(ProtectedData.Protect(
+                System.Text.Encoding.UTF8.GetBytes(Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32))),
+                null, System.Security.Cryptography.DataProtectionScope.LocalMachine))
         }));
     }
 
