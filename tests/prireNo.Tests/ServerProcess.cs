@@ -21,6 +21,8 @@ public sealed class ServerProcess : IDisposable
             Directory.CreateDirectory(Path.GetDirectoryName(target)!);
             File.Copy(file, target);
         }
+        // the shipped settings, as a first start finds them
+        File.Copy(Path.Combine(RepositoryRoot, "001_prireNo", "appsettings.json"), SettingsPath, true);
         var settings = Settings;
         settings["ConnectionStrings"]!["pelvaRia"] = Database.ConnectionString;
         File.WriteAllText(SettingsPath, settings.ToJsonString());
