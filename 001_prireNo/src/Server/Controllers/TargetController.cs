@@ -58,7 +58,7 @@ namespace prireNo.Controllers
             if (accessibleEnvIds != null)
             {
                 if (accessibleEnvIds.Count == 0) return Forbid();
-                var envNames = await _context.Environments.AsNoTracking().Where(e => accessibleEnvIds.Contains(e.Id)).Select(e => e.Name).ToListAsync();
+                var envNames = await _context.Environments.AsNoTracking().Where(e => accessibleEnvIds.Contains(e.Id)).Select(e => e.Id.ToString()).ToListAsync();
                 allowedEnvNames = envNames.ToHashSet(StringComparer.OrdinalIgnoreCase);
             }
 
@@ -350,7 +350,7 @@ namespace prireNo.Controllers
                 {
                     var envNames = await _context.Environments.AsNoTracking()
                         .Where(e => accessibleEnvIds.Contains(e.Id))
-                        .Select(e => e.Name)
+                        .Select(e => e.Id.ToString())
                         .ToListAsync();
                     var allowedEnvNames = envNames.ToHashSet(StringComparer.OrdinalIgnoreCase);
                     var targetEnvNames = target.Environments.Split('|');
