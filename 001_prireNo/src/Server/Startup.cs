@@ -76,8 +76,8 @@ public class Startup
             options.Cookie.Name = "pelvaRia.Auth";
             options.Cookie.HttpOnly = true;
             options.Cookie.SameSite = SameSiteMode.Strict;
-            options.ExpireTimeSpan = TimeSpan.FromMinutes(720);
-            options.SlidingExpiration = true;
+            options.ExpireTimeSpan = TimeSpan.FromMinutes(Configuration.GetValue("SessionSettings:SessionTimeoutMinutes", 720));
+            options.SlidingExpiration = Configuration.GetValue("SessionSettings:SlidingExpiration", true);
             options.Events.OnRedirectToLogin = context =>
             {
                 context.Response.StatusCode = StatusCodes.Status401Unauthorized;

@@ -7,6 +7,7 @@ using prireNo.Services.Authorization;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
+using Process = System.Diagnostics.Process;
 
 namespace prireNo.Controllers
 {
