@@ -19,7 +19,7 @@ namespace prireNo.Controllers
   [Route("api/[controller]")]
   public class DiagnosticsController : ControllerBase
   {
-    private static readonly DateTime ServerStartedUtc = DateTime.UtcNow;
+    private static readonly DateTime ServerStartedUtc = Process.GetCurrentProcess().StartTime.ToUniversalTime();
     private readonly pelvariaContext _context;
     private readonly UserManager<ApplicationUser> _userManager;
     private readonly IPermissionService _permissionService;
