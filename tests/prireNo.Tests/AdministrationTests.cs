@@ -5,12 +5,14 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
+using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Options;
 using prireNo.BackgroundWorkers.AuditLogArchive;
 using prireNo.BackgroundWorkers.TestEmail;
 using prireNo.Data.Models;
@@ -270,6 +272,12 @@ public class AdministrationTests : IDisposable
             var saved = JsonDocument.Parse(await File.ReadAllTextAsync(appSettingsPath)).RootElement;
             Assert.Equal("oidc-secret", saved.GetProperty("OidcSettings").GetProperty("ClientSecret").GetString());
             Assert.Equal(480, saved.GetProperty("SessionSettings").GetProperty("SessionTimeoutMinutes").GetInt32());
+
+            // the next start gives the sign-in cookie that lifetime
+            var restarted = server.WithWebHostBuilder(builder => builder.UseContentRoot(AppContext.BaseDirectory));
+            var cookie = restarted.Services.GetRequiredService<IOptionsMonitor<CookieAuthenticationOptions>>().Get(IdentityConstants.ApplicationScheme);
+            Assert.Equal(TimeSpan.FromMinutes(480), cookie.ExpireTimeSpan);
+            Assert.False(cookie.SlidingExpiration);
         }
         finally
         {
