@@ -45,7 +45,7 @@ namespace prireNo.Controllers
 			if (currentUserId == null || !await _permissionService.CanViewProjectAsync(currentUserId, projectId))
 				return Forbid();
 
-			return Ok(_context.Releases.AsNoTracking().Where(x => x.ProjectId == projectId).AsEnumerable().OrderByDescending(x => Version.Parse(x.Version)));
+			return Ok(_context.Releases.AsNoTracking().Where(x => x.ProjectId == projectId).AsEnumerable().OrderByDescending(x => SortKey(x.Version)));
         }
 
         [HttpGet("AllForProjectPaginated")]
@@ -68,7 +68,7 @@ namespace prireNo.Controllers
             }
             var allResults = _context.Releases.AsNoTracking().Where(x => x.Version.Contains(containsVersion) && x.ProjectId == projectId).AsEnumerable().ToList();
             var resultCount = allResults.Count();
-            var paginatedResults = allResults.OrderByDescending(t => Version.Parse(t.Version)).Skip((pageNumber - 1) * _pageSize).Take(_pageSize).ToList();
+            var paginatedResults = allResults.OrderByDescending(t => SortKey(t.Version)).Skip((pageNumber - 1) * _pageSize).Take(_pageSize).ToList();
             var result = new PagedResponseOffset<Release>(paginatedResults, pageNumber, _pageSize, resultCount);
             return result;
         }
@@ -92,7 +92,7 @@ namespace prireNo.Controllers
                 .Where(x => x.ProjectId == projectId)
                 .AsEnumerable()
                 .Where(r => !deployedReleaseIds.Contains(r.Id))
-                .OrderByDescending(x => Version.Parse(x.Version))
+                .OrderByDescending(x => SortKey(x.Version))
                 .Take(3));
         }
 
@@ -106,7 +106,7 @@ namespace prireNo.Controllers
 			if (currentUserId == null || !await _permissionService.CanViewProjectAsync(currentUserId, projectId))
 				return Forbid();
 
-			return Ok(_context.Releases.AsNoTracking().Where(x => x.ProjectId == projectId).AsEnumerable().OrderByDescending(x => Version.Parse(x.Version)).FirstOrDefault());
+			return Ok(_context.Releases.AsNoTracking().Where(x => x.ProjectId == projectId).AsEnumerable().OrderByDescending(x => SortKey(x.Version)).FirstOrDefault());
         }
 
         [HttpGet("{id}")]
@@ -329,7 +329,7 @@ namespace prireNo.Controllers
 				foreach (var action in step.StepActions.Where(x => x.ActionType == "IIS"))
 				{
 					var packages = await _context.Packages.Where(x => x.PackageIdentification == action.Properties.ActionPackagePackageId).ToListAsync();
-					var package = packages.OrderByDescending(x => Version.Parse(x.Version)).FirstOrDefault();
+					var package = packages.OrderByDescending(x => x.VersionSortKey).FirstOrDefault();
 					if (package is null)
 					{
 						return BadRequest(new ProblemDetails
@@ -480,6 +480,13 @@ namespace prireNo.Controllers
 
 			await _auditLog.LogAsync("Deleted", "Release", releaseToDelete.Id.ToString(), $"v{releaseToDelete.Version}", new { Old = oldSnapshot });
 			return Ok();
+		}
+
+		// Release versions are free text: the numeric part orders them ("1" as 1.0, a "-suffix" ignored), anything else sorts last.
+		private static Version SortKey(string version)
+		{
+			var numeric = version.Split('-', '+')[0];
+			return Version.TryParse(numeric.Contains('.') ? numeric : numeric + ".0", out var parsed) ? parsed : new Version();
 		}
 
 		private static int? ResolveCertificateIdFromBindingVariables(string bindingsJson, string? mergedVariableSnapshotJson)

@@ -121,6 +121,8 @@ public class Startup
             {
                 options.Filters.Add<ExceptionFilter>();
                 options.Filters.Add<MaintenanceModeFilter>();
+                // the models mark required members with [Required]; a non-nullable member alone is not a requirement
+                options.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true;
             })
             .AddJsonOptions(options => options.JsonSerializerOptions.ReferenceHandler = ReferenceHandler.IgnoreCycles);
         services.AddOpenApiDocument(settings =>
