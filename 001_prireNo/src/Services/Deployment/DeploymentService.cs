@@ -449,8 +449,21 @@ public class DeploymentService : IDeploymentService
 
         if (state != "Approved")
         {
-            // The reject or cancel request has already finished the task, its history and its log.
+            // The reject or cancel request has already finished the task and its history: close the log it left open.
             run.EndedByController = true;
+            var stored = (await _taskLoggingService.TryGetTaskLog(run.TaskId)).FirstOrDefault();
+            if (stored != null)
+            {
+                stored.Status = state == "Cancelled" ? "Cancelled" : "Failed";
+                stored.Ended = DateTimeOffset.UtcNow;
+                var stepLog = stored.TaskLogEntryChildren?.FirstOrDefault(c => c.Id == run.StepLog.Id);
+                if (stepLog != null)
+                {
+                    stepLog.Status = "Failed";
+                    stepLog.Ended = stored.Ended;
+                }
+                await _taskLoggingService.TryAddTaskLogEntry(stored);
+            }
             return false;
         }
 
