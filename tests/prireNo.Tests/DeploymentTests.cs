@@ -353,7 +353,7 @@ public class DeploymentTests : IDisposable
     private (int Port, string Thumbprint) StartAgent()
     {
         var certificates = new CertificateService();
-        var certificate = certificates.LoadCertificate("pelvaRia Server");
+        var certificate = certificates.LoadCertificate("pelvaRia Server") ?? certificates.LoadCertificate("pelvaRia Server");
         if (certificate == null)
         {
             certificate = certificates.GenerateCertificate("pelvaRia Server");
