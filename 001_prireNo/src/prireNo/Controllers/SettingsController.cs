@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using System.Security.Claims;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -132,7 +133,7 @@ public class SettingsController : ControllerBase
     /// </summary>
     [HttpPost("smtp/test")]
     [ProducesResponseType(200)]
-    public async Task<ActionResult<int>> PostTestEmail(string emailAddress)
+    public async Task<ActionResult<int>> PostTestEmail([Required] string emailAddress)
     {
         if (!await RequireSystemAdmin())
             return Forbid();
