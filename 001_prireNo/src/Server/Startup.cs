@@ -11,11 +11,13 @@ using prireNo.Filters;
 using prireNo.Interfaces;
 using prireNo.Models;
 using prireNo.Models.Directory;
+using prireNo.Models.Oidc;
 using prireNo.Models.Settings;
 using prireNo.Services.AuditLog;
 using prireNo.Services.Authorization;
 using prireNo.Services.Deployment;
 using prireNo.Services.Deployment.Variables;
+using prireNo.Services.Directory;
 using prireNo.Services.Email;
 using prireNo.Services.Licensing;
 using prireNo.Services.MaintenanceMode;
@@ -132,6 +134,21 @@ public class Startup
         services.Configure<DirectorySettings>(Configuration.GetSection(DirectorySettings.SectionName));
         services.Configure<LocalAuthSettings>(Configuration.GetSection("LocalAuthSettings"));
         services.Configure<SmtpSettings>(Configuration.GetSection("SmtpSettings"));
+        services.Configure<OidcSettings>(Configuration.GetSection(OidcSettings.SectionName));
+        services.AddScoped<IDirectoryAuthenticationService, DirectoryAuthenticationService>();
+        System.DirectoryServices.AccountManagement.PrincipalContext.DirectoryFile ??= Configuration["DirectorySettings:DirectoryFile"];
+        var oidc = Configuration.GetSection(OidcSettings.SectionName).Get<OidcSettings>();
+        if (oidc is { Enabled: true } && !string.IsNullOrEmpty(oidc.Authority))
+        {
+            // The provider's answer lands in the Identity external cookie, which AuthController's callback reads.
+            services.AddAuthentication().AddOpenIdConnect("ExternalOidc", oidc.DisplayName, options =>
+            {
+                Configuration.GetSection(OidcSettings.SectionName).Bind(options);
+                options.SignInScheme = IdentityConstants.ExternalScheme;
+                options.ResponseType = "code";
+                options.Scope.Add("email");
+            });
+        }
 
         services.AddScoped<IPermissionService, PermissionService>();
         services.AddScoped<IAuditLogService, AuditLogService>();

@@ -8,6 +8,7 @@ using prireNo.Models;
 using prireNo.Models.Users;
 using prireNo.Services.AuditLog;
 using prireNo.Services.Authorization;
+using Task = System.Threading.Tasks.Task;
 
 namespace prireNo.Controllers;
 

@@ -1,4 +1,5 @@
 using prireNo.Data.Models;
+using Task = System.Threading.Tasks.Task;
 
 namespace prireNo.Services.Directory
 {

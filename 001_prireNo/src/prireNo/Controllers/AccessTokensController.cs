@@ -101,7 +101,7 @@ public class AccessTokensController : ControllerBase
         if (!found) 
             return NotFound();
 
-        await _auditLog.LogAsync("Revoked", "AccessToken", id.ToString());
+        await _auditLog.LogAsync("Revoked", "AccessToken", id.ToString(), null);
         return Ok();
     }
 

@@ -3,6 +3,7 @@ using prireNo.Models.Directory;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Options;
 using System.DirectoryServices.AccountManagement;
+using Task = System.Threading.Tasks.Task;
 
 namespace prireNo.Services.Directory;
 
