@@ -105,4 +105,11 @@ public class UsersTests(UsersHost fixture) : IClassFixture<UsersHost>
         Assert.Equal(HttpStatusCode.OK, (await admin.PostAsync($"/api/Users/{id}/unlock", null)).StatusCode);
         Assert.Equal(HttpStatusCode.OK, (await UserClients.LoginAsync(client, "ivy")).StatusCode);
     }
+
+    [Fact]
+    public async Task ExternalSignInNeedsOidcSettings()
+    {
+        var response = await server.CreateClient().GetAsync("/api/Auth/external-login");
+        Assert.Equal("External authentication is not configured.", (await JsonAsync(response)).GetProperty("title").GetString());
+    }
 }
