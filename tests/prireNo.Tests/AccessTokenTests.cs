@@ -3,22 +3,15 @@ using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
+using static prireNo.Tests.UserClients;
 using Task = System.Threading.Tasks.Task;
 
 namespace prireNo.Tests;
 
-public sealed class AccessTokensHost : IDisposable
-{
-    public ServerHost Server { get; } = new("prireno_tests_i6_tokens");
-
-    public void Dispose() => Server.Dispose();
-}
-
-public class AccessTokenTests(AccessTokensHost fixture) : IClassFixture<AccessTokensHost>
+public class AccessTokenTests(ClassHost<AccessTokenTests> fixture) : IClassFixture<ClassHost<AccessTokenTests>>
 {
     private readonly ServerHost server = fixture.Server;
-
-    private static async Task<JsonElement> JsonAsync(HttpResponseMessage response) => await response.Content.ReadFromJsonAsync<JsonElement>();
+    private readonly HttpClient admin = fixture.Admin;
 
     private static HttpClient WithBearer(HttpClient client, string token)
     {
@@ -29,15 +22,14 @@ public class AccessTokenTests(AccessTokensHost fixture) : IClassFixture<AccessTo
     [Fact]
     public async Task CreateShowsTheRawTokenOnceAndStoresItsHash()
     {
-        var admin = await server.CreateAdminClientAsync();
-        Assert.Equal("Token name is required.", (await JsonAsync(await admin.PostAsJsonAsync("/api/access-tokens", new { name = " " }))).GetProperty("title").GetString());
-        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PostAsJsonAsync("/api/access-tokens", new { name = "old", expiresAt = DateTimeOffset.UtcNow.AddDays(-1) })).StatusCode);
+        Assert.Equal("Token name is required.", (await admin.PostAsJsonAsync("/api/access-tokens", new { name = " " }).Json()).Text("title"));
+        Assert.Equal(400, await admin.PostAsJsonAsync("/api/access-tokens", new { name = "old", expiresAt = DateTimeOffset.UtcNow.AddDays(-1) }).Code());
 
         var response = await admin.PostAsJsonAsync("/api/access-tokens", new { name = "build" });
         Assert.Equal(HttpStatusCode.Created, response.StatusCode);
-        var created = await JsonAsync(response);
-        var raw = created.GetProperty("rawToken").GetString()!;
-        Assert.Equal(raw[..12], created.GetProperty("token").GetProperty("tokenPrefix").GetString());
+        var created = await response.JsonAsync();
+        var raw = created.Text("rawToken");
+        Assert.Equal(raw[..12], created.GetProperty("token").Text("tokenPrefix"));
         using var context = server.Database.CreateContext();
         var stored = context.PersonalAccessTokens.Single(t => t.Id == created.GetProperty("token").GetProperty("id").GetInt32());
         Assert.Equal(Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(raw))).ToLowerInvariant(), stored.TokenHash);
@@ -46,12 +38,11 @@ public class AccessTokenTests(AccessTokensHost fixture) : IClassFixture<AccessTo
     [Fact]
     public async Task ListShowsMyTokensAndManagersSeeAll()
     {
-        var admin = await server.CreateAdminClientAsync();
-        var user = await UserClients.TokenClientAsync(server, await UserClients.CreateUserAsync(admin, "lister"));
+        var user = await TokenClientAsync(server, await CreateUserAsync(admin, "lister"));
 
-        Assert.All((await JsonAsync(await user.GetAsync("/api/access-tokens"))).EnumerateArray(), t => Assert.Equal("lister", t.GetProperty("userName").GetString()));
-        Assert.Equal(HttpStatusCode.Forbidden, (await user.GetAsync("/api/access-tokens/all")).StatusCode);
-        var all = (await JsonAsync(await admin.GetAsync("/api/access-tokens/all"))).EnumerateArray().Select(t => t.GetProperty("userName").GetString());
+        Assert.All((await user.GetJsonAsync("/api/access-tokens")).EnumerateArray(), t => Assert.Equal("lister", t.Text("userName")));
+        Assert.Equal(403, await user.GetAsync("/api/access-tokens/all").Code());
+        var all = (await admin.GetJsonAsync("/api/access-tokens/all")).EnumerateArray().Select(t => t.Text("userName"));
         Assert.Contains("lister", all);
         Assert.Contains("admin", all);
     }
@@ -59,28 +50,26 @@ public class AccessTokenTests(AccessTokensHost fixture) : IClassFixture<AccessTo
     [Fact]
     public async Task RevokeIsForTheOwnerOrAManager()
     {
-        var admin = await server.CreateAdminClientAsync();
-        var user = await UserClients.TokenClientAsync(server, await UserClients.CreateUserAsync(admin, "revoker"));
-        var adminToken = (await JsonAsync(await admin.PostAsJsonAsync("/api/access-tokens", new { name = "admin's" }))).GetProperty("token").GetProperty("id").GetInt32();
-        var userToken = await JsonAsync(await user.PostAsJsonAsync("/api/access-tokens", new { name = "mine" }));
+        var user = await TokenClientAsync(server, await CreateUserAsync(admin, "revoker"));
+        var adminToken = (await admin.PostAsJsonAsync("/api/access-tokens", new { name = "admin's" }).Json()).GetProperty("token").GetProperty("id").GetInt32();
+        var userToken = await user.PostAsJsonAsync("/api/access-tokens", new { name = "mine" }).Json();
 
-        Assert.Equal(HttpStatusCode.NotFound, (await user.DeleteAsync($"/api/access-tokens/{adminToken}")).StatusCode);
-        Assert.Equal(HttpStatusCode.OK, (await admin.DeleteAsync($"/api/access-tokens/{userToken.GetProperty("token").GetProperty("id")}")).StatusCode);
-        var revoked = WithBearer(server.CreateClient(), userToken.GetProperty("rawToken").GetString()!);
-        Assert.Equal(HttpStatusCode.Unauthorized, (await revoked.GetAsync("/api/Users/whoami")).StatusCode);
-        var own = (await JsonAsync(await user.GetAsync("/api/access-tokens"))).EnumerateArray().Single(t => t.GetProperty("name").GetString() == "tests");
-        Assert.Equal(HttpStatusCode.OK, (await user.DeleteAsync($"/api/access-tokens/{own.GetProperty("id")}")).StatusCode);
-        Assert.Equal(HttpStatusCode.Unauthorized, (await user.GetAsync("/api/Users/whoami")).StatusCode);
+        Assert.Equal(404, await user.DeleteAsync($"/api/access-tokens/{adminToken}").Code());
+        Assert.Equal(200, await admin.DeleteAsync($"/api/access-tokens/{userToken.GetProperty("token").GetProperty("id")}").Code());
+        var revoked = WithBearer(server.CreateClient(), userToken.Text("rawToken"));
+        Assert.Equal(401, await revoked.GetAsync("/api/Users/whoami").Code());
+        var own = (await user.GetJsonAsync("/api/access-tokens")).EnumerateArray().Single(t => t.Text("name") == "tests");
+        Assert.Equal(200, await user.DeleteAsync($"/api/access-tokens/{own.GetProperty("id")}").Code());
+        Assert.Equal(401, await user.GetAsync("/api/Users/whoami").Code());
     }
 
     [Fact]
     public async Task BearerTokenReachesTheApiUntilItExpires()
     {
-        var admin = await server.CreateAdminClientAsync();
-        var created = await JsonAsync(await admin.PostAsJsonAsync("/api/access-tokens", new { name = "short", expiresAt = DateTimeOffset.UtcNow.AddHours(1) }));
-        var client = WithBearer(server.CreateClient(), created.GetProperty("rawToken").GetString()!);
+        var created = await admin.PostAsJsonAsync("/api/access-tokens", new { name = "short", expiresAt = DateTimeOffset.UtcNow.AddHours(1) }).Json();
+        var client = WithBearer(server.CreateClient(), created.Text("rawToken"));
 
-        Assert.Equal("admin", (await JsonAsync(await client.GetAsync("/api/Users/whoami"))).GetProperty("username").GetString());
+        Assert.Equal("admin", (await client.GetJsonAsync("/api/Users/whoami")).Text("username"));
         var id = created.GetProperty("token").GetProperty("id").GetInt32();
         using (var context = server.Database.CreateContext())
         {
@@ -89,8 +78,8 @@ public class AccessTokenTests(AccessTokensHost fixture) : IClassFixture<AccessTo
             token.ExpiresAt = DateTimeOffset.UtcNow.AddMinutes(-1);
             context.SaveChanges();
         }
-        Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("/api/Users/whoami")).StatusCode);
-        Assert.Equal(HttpStatusCode.Unauthorized, (await WithBearer(server.CreateClient(), "fdp_nope").GetAsync("/api/Users/whoami")).StatusCode);
-        Assert.Equal(HttpStatusCode.Unauthorized, (await WithBearer(server.CreateClient(), "not-a-pat").GetAsync("/api/Users/whoami")).StatusCode);
+        Assert.Equal(401, await client.GetAsync("/api/Users/whoami").Code());
+        Assert.Equal(401, await WithBearer(server.CreateClient(), "fdp_nope").GetAsync("/api/Users/whoami").Code());
+        Assert.Equal(401, await WithBearer(server.CreateClient(), "not-a-pat").GetAsync("/api/Users/whoami").Code());
     }
 }

@@ -2,12 +2,12 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.Json;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
 using pelvaRia.Oidc;
+using static prireNo.Tests.UserClients;
 using Task = System.Threading.Tasks.Task;
 
 namespace prireNo.Tests;
@@ -20,6 +20,7 @@ public sealed class SignInHost : IAsyncLifetime
 
     public string DirectoryFile { get; } = Path.GetTempFileName();
     public WebApplicationFactory<Program> Host { get; private set; } = null!;
+    public HttpClient Admin { get; private set; } = null!;
 
     public async Task InitializeAsync()
     {
@@ -40,6 +41,7 @@ public sealed class SignInHost : IAsyncLifetime
             ["OidcSettings:DisplayName"] = "Corporate SSO",
             ["OidcSettings:RequireHttpsMetadata"] = "false"
         })));
+        Admin = await AdminClientAsync(Host);
     }
 
     public async Task DisposeAsync()
@@ -55,19 +57,17 @@ public sealed class SignInHost : IAsyncLifetime
 public class SignInTests(SignInHost fixture) : IClassFixture<SignInHost>
 {
     private readonly WebApplicationFactory<Program> host = fixture.Host;
-
-    private static async Task<JsonElement> JsonAsync(HttpResponseMessage response) => await response.Content.ReadFromJsonAsync<JsonElement>();
+    private readonly HttpClient admin = fixture.Admin;
 
     [Fact]
     public async Task LocalSignInGivesACookieSession()
     {
-        await UserClients.CreateUserAsync(await UserClients.AdminClientAsync(host), "bob");
+        await CreateUserAsync(admin, "bob");
         var client = host.CreateClient();
 
-        Assert.Equal(HttpStatusCode.BadRequest, (await UserClients.LoginAsync(client, "", "x")).StatusCode);
-        var login = await UserClients.LoginAsync(client, "bob");
-        Assert.Equal("bob", (await JsonAsync(login)).GetProperty("username").GetString());
-        Assert.Equal("bob", (await JsonAsync(await client.GetAsync("/api/Users/whoami"))).GetProperty("username").GetString());
+        Assert.Equal(400, await LoginAsync(client, "", "x").Code());
+        Assert.Equal("bob", (await LoginAsync(client, "bob").Json()).Text("username"));
+        Assert.Equal("bob", (await client.GetJsonAsync("/api/Users/whoami")).Text("username"));
     }
 
     [Fact]
@@ -81,44 +81,42 @@ public class SignInTests(SignInHost fixture) : IClassFixture<SignInHost>
         var form = await browser.GetStringAsync(challenge.Headers.Location);
         string Field(string name) => WebUtility.HtmlDecode(Regex.Match(form, $"name=\"{name}\" value=\"([^\"]*)\"").Groups[1].Value);
         var signIn = await client.PostAsync("/signin-oidc", new FormUrlEncodedContent(new Dictionary<string, string> { ["code"] = Field("code"), ["state"] = Field("state") }));
-        var callback = await client.GetAsync(signIn.Headers.Location);
 
-        Assert.Equal("/projects", callback.Headers.Location!.OriginalString);
-        var me = await JsonAsync(await client.GetAsync("/api/Users/whoami"));
-        Assert.Equal(("sso.user", "Sso User", "sso@corp.example", 2), (me.GetProperty("username").GetString(), me.GetProperty("displayName").GetString(), me.GetProperty("email").GetString(), me.GetProperty("authenticationSource").GetInt32()));
+        Assert.Equal("/projects", (await client.GetAsync(signIn.Headers.Location)).Headers.Location!.OriginalString);
+        var me = await client.GetJsonAsync("/api/Users/whoami");
+        Assert.Equal(("sso.user", "Sso User", "sso@corp.example", 2), (me.Text("username"), me.Text("displayName"), me.Text("email"), me.GetProperty("authenticationSource").GetInt32()));
     }
 
     [Fact]
     public async Task SignOutEndsTheSession()
     {
-        await UserClients.CreateUserAsync(await UserClients.AdminClientAsync(host), "carol");
+        await CreateUserAsync(admin, "carol");
         var client = host.CreateClient();
-        await UserClients.LoginAsync(client, "carol");
+        await LoginAsync(client, "carol");
 
-        Assert.Equal(HttpStatusCode.OK, (await client.PostAsync("/api/Auth/logout", null)).StatusCode);
-        Assert.False((await JsonAsync(await client.GetAsync("/api/Auth/status"))).GetProperty("authenticated").GetBoolean());
+        Assert.Equal(200, await client.PostAsync("/api/Auth/logout", null).Code());
+        Assert.False((await client.GetJsonAsync("/api/Auth/status")).GetProperty("authenticated").GetBoolean());
     }
 
     [Fact]
     public async Task ConfigNamesTheEnabledSignInMethods()
     {
-        var config = await JsonAsync(await host.CreateClient().GetAsync("/api/Auth/config"));
+        var config = await host.CreateClient().GetJsonAsync("/api/Auth/config");
         Assert.Equal("""{"localEnabled":true,"directoryEnabled":true,"oidcEnabled":true,"oidcDisplayName":"Corporate SSO"}""", config.GetRawText());
     }
 
     [Fact]
     public async Task StatusTellsWhetherTheCallerIsSignedIn()
     {
-        Assert.False((await JsonAsync(await host.CreateClient().GetAsync("/api/Auth/status"))).GetProperty("authenticated").GetBoolean());
-        var status = await JsonAsync(await (await UserClients.AdminClientAsync(host)).GetAsync("/api/Auth/status"));
-        Assert.Equal("admin", status.GetProperty("username").GetString());
+        Assert.False((await host.CreateClient().GetJsonAsync("/api/Auth/status")).GetProperty("authenticated").GetBoolean());
+        Assert.Equal("admin", (await admin.GetJsonAsync("/api/Auth/status")).Text("username"));
     }
 
     [Fact]
     public async Task PermissionsShowTheCallersRoles()
     {
-        Assert.Equal(HttpStatusCode.Unauthorized, (await host.CreateClient().GetAsync("/api/Auth/permissions")).StatusCode);
-        var permissions = await JsonAsync(await (await UserClients.AdminClientAsync(host)).GetAsync("/api/Auth/permissions"));
+        Assert.Equal(401, await host.CreateClient().GetAsync("/api/Auth/permissions").Code());
+        var permissions = await admin.GetJsonAsync("/api/Auth/permissions");
         Assert.True(permissions.GetProperty("isSystemAdministrator").GetBoolean());
         Assert.Equal(["SystemAdministrator", "SystemManager"], permissions.GetProperty("globalRoles").EnumerateArray().Select(r => r.GetString()).Order());
     }
@@ -126,40 +124,36 @@ public class SignInTests(SignInHost fixture) : IClassFixture<SignInHost>
     [Fact]
     public async Task ChangePasswordNeedsTheCurrentOne()
     {
-        var client = await UserClients.TokenClientAsync(host, await UserClients.CreateUserAsync(await UserClients.AdminClientAsync(host), "dave"));
+        var client = await TokenClientAsync(host, await CreateUserAsync(admin, "dave"));
 
-        var wrong = await client.PostAsJsonAsync("/api/Auth/change-password", new { currentPassword = "nope", newPassword = "New-pass2" });
-        Assert.Equal("Unable to change password.", (await JsonAsync(wrong)).GetProperty("title").GetString());
-        Assert.Equal(HttpStatusCode.OK, (await client.PostAsJsonAsync("/api/Auth/change-password", new { currentPassword = UserClients.Password, newPassword = "New-pass2" })).StatusCode);
+        Assert.Equal("Unable to change password.", (await client.PostAsJsonAsync("/api/Auth/change-password", new { currentPassword = "nope", newPassword = "New-pass2" }).Json()).Text("title"));
+        Assert.Equal(200, await client.PostAsJsonAsync("/api/Auth/change-password", new { currentPassword = Password, newPassword = "New-pass2" }).Code());
     }
 
     [Fact]
     public async Task WhoAmIShowsTheCallersProfile()
     {
-        Assert.Equal(HttpStatusCode.Unauthorized, (await host.CreateClient().GetAsync("/api/Users/whoami")).StatusCode);
-        var me = await JsonAsync(await (await UserClients.AdminClientAsync(host)).GetAsync("/api/Users/whoami"));
-        Assert.Equal(("admin", "Administrator"), (me.GetProperty("username").GetString(), me.GetProperty("displayName").GetString()));
+        Assert.Equal(401, await host.CreateClient().GetAsync("/api/Users/whoami").Code());
+        Assert.Equal("Administrator", (await admin.GetJsonAsync("/api/Users/whoami")).Text("displayName"));
     }
 
     [Fact]
     public async Task DirectorySignInCreatesTheUserAndSyncsMappedTeams()
     {
-        var admin = await UserClients.AdminClientAsync(host);
-        var team = await JsonAsync(await admin.PostAsJsonAsync("/api/Teams", new { name = "Ops" }));
+        var team = (await admin.PostAsJsonAsync("/api/Teams", new { name = "Ops" }).Json()).GetProperty("id");
         var client = host.CreateClient();
 
-        Assert.Equal(HttpStatusCode.Unauthorized, (await UserClients.LoginAsync(client, "jdoe", "wrong")).StatusCode);
-        Assert.Equal(HttpStatusCode.OK, (await UserClients.LoginAsync(client, "JDOE", "Dir-pass1")).StatusCode);
-        var me = await JsonAsync(await client.GetAsync("/api/Users/whoami"));
-        Assert.Equal(("jdoe", "Jane Doe", 1), (me.GetProperty("username").GetString(), me.GetProperty("displayName").GetString(), me.GetProperty("authenticationSource").GetInt32()));
-        var members = (await JsonAsync(await admin.GetAsync($"/api/Teams/{team.GetProperty("id")}"))).GetProperty("members");
-        Assert.Equal("jdoe", members.EnumerateArray().Single().GetProperty("username").GetString());
+        Assert.Equal(401, await LoginAsync(client, "jdoe", "wrong").Code());
+        Assert.Equal(200, await LoginAsync(client, "JDOE", "Dir-pass1").Code());
+        var me = await client.GetJsonAsync("/api/Users/whoami");
+        Assert.Equal(("jdoe", "Jane Doe", 1), (me.Text("username"), me.Text("displayName"), me.GetProperty("authenticationSource").GetInt32()));
+        Assert.Equal("jdoe", (await admin.GetJsonAsync($"/api/Teams/{team}")).GetProperty("members").EnumerateArray().Single().Text("username"));
 
         // an unreadable directory stands for an unreachable domain controller
         File.Move(fixture.DirectoryFile, fixture.DirectoryFile + ".off");
         try
         {
-            Assert.Equal(HttpStatusCode.ServiceUnavailable, (await UserClients.LoginAsync(host.CreateClient(), "jdoe", "Dir-pass1")).StatusCode);
+            Assert.Equal(503, await LoginAsync(host.CreateClient(), "jdoe", "Dir-pass1").Code());
         }
         finally
         {

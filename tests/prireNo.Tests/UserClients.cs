@@ -1,4 +1,5 @@
 using System.Net.Http.Json;
+using System.Text.Json;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
@@ -8,7 +9,22 @@ using Task = System.Threading.Tasks.Task;
 
 namespace prireNo.Tests;
 
-/// <summary>Local users made through the API, and clients signed in as them.</summary>
+/// <summary>The server on a database of its own for one test class, with a client signed in as the admin.</summary>
+public sealed class ClassHost<T> : IDisposable
+{
+    public ClassHost()
+    {
+        Server = new ServerHost("prireno_tests_i6_" + typeof(T).Name.ToLowerInvariant());
+        Admin = Server.CreateAdminClientAsync().GetAwaiter().GetResult();
+    }
+
+    public ServerHost Server { get; }
+    public HttpClient Admin { get; }
+
+    public void Dispose() => Server.Dispose();
+}
+
+/// <summary>Local users made through the API, clients signed in as them, and short forms for reading answers.</summary>
 public static class UserClients
 {
     public const string Password = "Test-pass1";
@@ -17,7 +33,7 @@ public static class UserClients
     {
         var response = await admin.PostAsJsonAsync("/api/Users", new { username, password = Password, displayName = username });
         response.EnsureSuccessStatusCode();
-        return (await response.Content.ReadFromJsonAsync<Dictionary<string, object>>())!["id"].ToString()!;
+        return (await response.JsonAsync()).GetProperty("id").GetString()!;
     }
 
     public static async Task<HttpClient> AdminClientAsync<T>(WebApplicationFactory<T> server) where T : class
@@ -38,4 +54,16 @@ public static class UserClients
 
     public static Task<HttpResponseMessage> LoginAsync(HttpClient client, string username, string password = Password) =>
         client.PostAsJsonAsync("/api/Auth/login", new { username, password });
+
+    public static async Task<JsonElement> JsonAsync(this HttpResponseMessage response) => await response.Content.ReadFromJsonAsync<JsonElement>();
+
+    public static async Task<JsonElement> GetJsonAsync(this HttpClient client, string url) => await (await client.GetAsync(url)).JsonAsync();
+
+    public static string Text(this JsonElement json, string name) => json.GetProperty(name).GetString()!;
+
+    public static async Task<int> Code(this Task<HttpResponseMessage> response) => (int)(await response).StatusCode;
+
+    public static async Task<JsonElement> Json(this Task<HttpResponseMessage> response) => await (await response).JsonAsync();
+
+    public static async Task<string> Body(this Task<HttpResponseMessage> response) => await (await response).Content.ReadAsStringAsync();
 }
