@@ -39,6 +39,7 @@ public sealed class AgentProcess : IDisposable
             }
         }
         Assert.NotNull(line);
+        _ = process.StandardOutput.ReadToEndAsync();
     }
 
     public int Port { get; }

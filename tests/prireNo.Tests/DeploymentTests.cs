@@ -1,8 +1,6 @@
-using System.Diagnostics;
 using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Json;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -11,7 +9,6 @@ using Microsoft.Extensions.DependencyInjection;
 using prireNo.Data.Models;
 using prireNo.DataProtection;
 using prireNo.Services.Certificate;
-using Process = System.Diagnostics.Process;
 using Task = System.Threading.Tasks.Task;
 
 namespace prireNo.Tests;
@@ -26,8 +23,7 @@ public class DeploymentTests : IDisposable
     private readonly HttpClient client;
     private readonly string masterKey = Convert.ToBase64String(RandomNumberGenerator.GetBytes(32));
     private readonly int projectId, devId, prodId;
-    private Process agent;
-    private string agentRoot;
+    private AgentProcess agent;
 
     public DeploymentTests()
     {
@@ -61,21 +57,17 @@ public class DeploymentTests : IDisposable
 
     public void Dispose()
     {
-        if (agent != null)
-        {
-            agent.Kill();
-            agent.WaitForExit();
-            Directory.Delete(agentRoot, true);
-        }
+        agent?.Dispose();
         server.Dispose();
     }
 
     [Fact]
     public async Task ReleaseDeploysPackageScriptAndHttpStepsToTheStandInAgent()
     {
-        var (agentPort, agentThumbprint) = StartAgent();
+        agent = new AgentProcess();
+        var (agentPort, agentThumbprint) = (agent.Port, agent.Thumbprint);
         using var hook = new HttpListener();
-        var hookPort = FreePort();
+        var hookPort = ServerProcess.FreePort();
         hook.Prefixes.Add($"http://127.0.0.1:{hookPort}/");
         hook.Start();
         var hookBody = Task.Run(async () =>
@@ -130,7 +122,7 @@ public class DeploymentTests : IDisposable
             Assert.Contains(text, log);
         Assert.Contains("secret of", log);
         Assert.Equal("Shop 1.0.0 Dev", await hookBody);
-        var config = await File.ReadAllTextAsync(Directory.GetFiles(agentRoot, "web.config", SearchOption.AllDirectories).Single());
+        var config = await File.ReadAllTextAsync(Directory.GetFiles(agent.WorkRoot, "web.config", SearchOption.AllDirectories).Single());
         Assert.Equal("<add greeting=\"Hello\" password=\"s3cret\" />", config);
 
         // J87-J90: the deployment, its history and the dashboard
@@ -339,39 +331,4 @@ public class DeploymentTests : IDisposable
 
     private static Target NewTarget(string name, int port, string thumbprint, string environments, string roles, bool disabled = false)
         => new() { Name = name, Hostname = "127.0.0.1", Port = port, Thumbprint = thumbprint, Environments = environments, Roles = roles, Disabled = disabled, Json = "{}", Created = DateTimeOffset.UtcNow };
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
-    /// <summary>Starts the stand-in agent trusting the server certificate (made as the server's first start makes it, if missing).</summary>
-    private (int Port, string Thumbprint) StartAgent()
-    {
-        var certificates = new CertificateService();
-        var certificate = certificates.LoadCertificate("pelvaRia Server") ?? certificates.LoadCertificate("pelvaRia Server");
-        if (certificate == null)
-        {
-            certificate = certificates.GenerateCertificate("pelvaRia Server");
-            certificates.SaveCertificate(certificate);
-        }
-        var port = FreePort();
-        agentRoot = Path.Combine(Path.GetTempPath(), $"prireno_tests_i10_agent_{port}");
-        var agentDll = Path.Combine(AppContext.BaseDirectory.Replace(Path.Combine("tests", "prireNo.Tests"), Path.Combine("stubs", "pelvaRia.Agent")), "pelvaRia.Agent.dll");
-        agent = Process.Start(new ProcessStartInfo("dotnet", [agentDll, "--port", port.ToString(), "--trusted-server-thumbprint", certificate.Thumbprint, "--work-root", agentRoot])
-        {
-            RedirectStandardOutput = true
-        })!;
-        string thumbprint = null;
-        for (var line = agent.StandardOutput.ReadLine(); line != null && !line.Contains("Application started"); line = agent.StandardOutput.ReadLine())
-        {
-            if (line.StartsWith("Agent certificate thumbprint: ")) thumbprint = line.Split(": ")[1].Trim();
-        }
-        _ = agent.StandardOutput.ReadToEndAsync();
-        return (port, thumbprint!);
-    }
 }

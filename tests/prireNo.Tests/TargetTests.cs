@@ -1,11 +1,8 @@
-using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Json;
-using System.Net.Sockets;
 using System.Text.Json;
 using prireNo.Data.Models;
 using prireNo.Services.Certificate;
-using Process = System.Diagnostics.Process;
 using Task = System.Threading.Tasks.Task;
 
 namespace prireNo.Tests;
@@ -13,49 +10,17 @@ namespace prireNo.Tests;
 /// <summary>The server on a database of its own, and the stand-in agent (stubs/pelvaRia.Agent) trusting its certificate.</summary>
 public sealed class TargetHost : IDisposable
 {
-    private readonly Process agent;
-    private readonly string workRoot;
-
-    public TargetHost()
-    {
-        var certificates = new CertificateService();
-        var certificate = certificates.LoadCertificate("pelvaRia Server");
-        if (certificate == null)
-        {
-            // as the server's first start does
-            certificate = certificates.GenerateCertificate("pelvaRia Server");
-            certificates.SaveCertificate(certificate);
-        }
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        AgentPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        var agentDll = Path.Combine(AppContext.BaseDirectory.Replace(Path.Combine("tests", "prireNo.Tests"), Path.Combine("stubs", "pelvaRia.Agent")), "pelvaRia.Agent.dll");
-        workRoot = Path.Combine(Path.GetTempPath(), $"prireno_tests_i7_agent_{AgentPort}");
-        agent = Process.Start(new ProcessStartInfo("dotnet", [agentDll, "--port", AgentPort.ToString(), "--trusted-server-thumbprint", certificate.Thumbprint, "--work-root", workRoot])
-        {
-            RedirectStandardOutput = true,
-        })!;
-        for (var line = agent.StandardOutput.ReadLine(); line != null && !line.Contains("Application started"); line = agent.StandardOutput.ReadLine())
-        {
-            if (line.StartsWith("Agent certificate thumbprint: ")) AgentThumbprint = line.Split(": ")[1].Trim();
-        }
-        Assert.NotNull(AgentThumbprint);
-        _ = agent.StandardOutput.ReadToEndAsync();
-    }
+    private readonly AgentProcess agent = new();
 
     public ServerHost Server { get; } = new("prireno_tests_i7_targets");
 
-    public int AgentPort { get; }
+    public int AgentPort => agent.Port;
 
-    public string? AgentThumbprint { get; }
+    public string? AgentThumbprint => agent.Thumbprint;
 
     public void Dispose()
     {
-        agent.Kill();
-        agent.WaitForExit();
         agent.Dispose();
-        Directory.Delete(workRoot, true);
         Server.Dispose();
     }
 }
