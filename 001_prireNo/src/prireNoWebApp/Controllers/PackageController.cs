@@ -298,7 +298,7 @@ namespace prireNo.Controllers
                             sb.Append(sha256[i].ToString("x2"));
                         }
                         var sha256Hash = sb.ToString();
-                        var path = Path.Combine(System.AppContext.BaseDirectory + "\\Repository\\", uploadedPackageId + "." + uploadedPackageVersion + Path.GetExtension(packageModel.PackageFile.FileName));
+                        var path = Path.Combine(System.AppContext.BaseDirectory, "Repository", uploadedPackageId + "." + uploadedPackageVersion + Path.GetExtension(packageModel.PackageFile.FileName));
                         
                         memoryStream.Position = 0;
                         using (var fileStream = System.IO.File.Create(path))
@@ -310,6 +310,7 @@ namespace prireNo.Controllers
                             existingPackage.Created = System.DateTimeOffset.UtcNow;
                             existingPackage.CreatedBy = User.Identity!.Name!;
                             existingPackage.Sha256 = sha256Hash;
+                            existingPackage.SizeInBytes = Convert.ToInt32(memoryStream.Length);
                             existingPackage.Description = nuspec.GetDescription();
                             await _context.SaveChangesAsync();
                             return CreatedAtAction("Get", new { id = existingPackage.Id}, existingPackage);                            
@@ -318,7 +319,7 @@ namespace prireNo.Controllers
                         {
                             var package = new Package()
                             {
-                                FileName = Path.GetFileName(packageModel.PackageFile.FileName),
+                                FileName = Path.GetFileName(path),
                                 PackageIdentification = uploadedPackageId,
                                 Sha256 = sha256Hash,
                                 Created = System.DateTimeOffset.UtcNow,
@@ -371,7 +372,7 @@ namespace prireNo.Controllers
                 });
             }
 
-            var path = Path.Combine(System.AppContext.BaseDirectory + "\\Repository\\", package.PackageIdentification + "." + package.Version + Path.GetExtension(package.FileName));
+            var path = Path.Combine(System.AppContext.BaseDirectory, "Repository", package.PackageIdentification + "." + package.Version + Path.GetExtension(package.FileName));
             System.IO.File.Delete(path);
 
             _context.Packages.Remove(package);
