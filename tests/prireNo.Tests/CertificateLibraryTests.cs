@@ -2,7 +2,6 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using System.Text;
 using System.Text.Json;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -18,14 +17,6 @@ public class CertificateLibraryTests : IDisposable
     private const string Url = "/api/CertificateLibrary";
 
     private readonly ServerHost server = new("prireno_tests_i9_certificates");
-    private readonly string masterKey = Convert.ToBase64String(RandomNumberGenerator.GetBytes(32));
-
-    public CertificateLibraryTests()
-    {
-        // as the first start of the server writes it: the DPAPI-protected base64 master key
-        server.Services.GetRequiredService<IConfiguration>()["MasterKey"] = Convert.ToBase64String(
-            ProtectedData.Protect(Encoding.UTF8.GetBytes(masterKey), null, DataProtectionScope.LocalMachine));
-    }
 
     public void Dispose() => server.Dispose();
 
@@ -83,6 +74,7 @@ public class CertificateLibraryTests : IDisposable
         using var context = server.Database.CreateContext();
         var payload = JsonSerializer.Deserialize<CertificatePayload>(context.Certificates.Single(c => c.Id == added.Id).Json)!;
         Assert.DoesNotContain("Pfx-Pass1", context.Certificates.Single(c => c.Id == added.Id).Json);
+        var masterKey = DataProtectionUtility.DecryptMasterKeyViaDPAPI(server.Services.GetRequiredService<IConfiguration>()["MasterKey"]);
         var encryption = new EncryptionService(Convert.FromBase64String(masterKey));
         var parts = payload.EncryptedCertificate.Split('|');
         Assert.Equal(pfx, Convert.FromBase64String(encryption.Decrypt(parts[0], parts[1])));

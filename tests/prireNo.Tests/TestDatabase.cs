@@ -43,6 +43,18 @@ public sealed class TestDatabase : IDisposable
         using var connection = new NpgsqlConnection($"{Server};Database=postgres");
         connection.Open();
         using var command = new NpgsqlCommand($"DROP DATABASE IF EXISTS \"{name}\" WITH (FORCE)", connection);
-        command.ExecuteNonQuery();
+        for (var attempt = 1; ; attempt++)
+        {
+            try
+            {
+                command.ExecuteNonQuery();
+                return;
+            }
+            // PostgreSQL 15 refuses to end an autovacuum worker busy on the database; the worker is gone a moment later
+            catch (PostgresException e) when (e.SqlState == PostgresErrorCodes.InsufficientPrivilege && attempt < 40)
+            {
+                Thread.Sleep(250);
+            }
+        }
     }
 }
