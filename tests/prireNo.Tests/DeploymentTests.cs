@@ -8,7 +8,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using prireNo.Data.Models;
 using prireNo.DataProtection;
-using prireNo.Services.Certificate;
 using Task = System.Threading.Tasks.Task;
 
 namespace prireNo.Tests;
