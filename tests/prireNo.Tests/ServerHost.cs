@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -15,9 +16,15 @@ namespace prireNo.Tests;
 /// </summary>
 public sealed class ServerHost : WebApplicationFactory<Program>
 {
+    private static int servers;
+
     public ServerHost(string databaseName)
     {
         Database = new TestDatabase(databaseName);
+        // Every server of this test process keeps its task logs in one folder, by task id: give each its own ids.
+        using var context = Database.CreateContext();
+        context.Database.Migrate();
+        context.Database.ExecuteSqlRaw($"ALTER TABLE \"Task\" ALTER COLUMN \"Id\" RESTART WITH {Interlocked.Increment(ref servers) * 1_000_000}");
     }
 
     public TestDatabase Database { get; }
