@@ -107,7 +107,12 @@ public class AdministrationTests : IDisposable
         }
 
         await RunWorkerCycleAsync<AuditLogArchiveWorker>(server.Services);
-        await WaitUntil(() => { using var c = server.Database.CreateContext(); return c.AuditLog.Count() == 1; });
+        await WaitUntil(() =>
+        {
+            using var c = server.Database.CreateContext();
+            var states = c.Tasks.Where(t => t.Name == "AuditLogArchive").Select(t => t.State).ToList();
+            return c.AuditLog.Count() == 1 && states.Contains("Queued") && !states.Contains("InProgress");
+        });
         using (var context = server.Database.CreateContext())
         {
             Assert.Equal("recent", context.AuditLog.Single().EntityId);

@@ -10,16 +10,23 @@ namespace prireNo.Tests;
 /// </summary>
 public sealed class AgentProcess : IDisposable
 {
+    // test classes run in parallel: only one may create the server certificate
+    private static readonly object CertificateLock = new();
+
     private readonly Process process;
 
     public AgentProcess()
     {
-        var certificates = new CertificateService();
-        var serverCertificate = certificates.LoadCertificate("pelvaRia Server");
-        if (serverCertificate == null)
+        System.Security.Cryptography.X509Certificates.X509Certificate2? serverCertificate;
+        lock (CertificateLock)
         {
-            serverCertificate = certificates.GenerateCertificate("pelvaRia Server");
-            certificates.SaveCertificate(serverCertificate);
+            var certificates = new CertificateService();
+            serverCertificate = certificates.LoadCertificate("pelvaRia Server");
+            if (serverCertificate == null)
+            {
+                serverCertificate = certificates.GenerateCertificate("pelvaRia Server");
+                certificates.SaveCertificate(serverCertificate);
+            }
         }
         Port = ServerProcess.FreePort();
         WorkRoot = Directory.CreateTempSubdirectory("pelvaria-agent-").FullName;
@@ -30,7 +37,7 @@ public sealed class AgentProcess : IDisposable
             RedirectStandardOutput = true
         })!;
         string? line;
-        while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("Listening on"))
+        while ((line = process.StandardOutput.ReadLine()) != null && !line.Contains("Application started"))
         {
             var match = Regex.Match(line, "Agent certificate thumbprint: (\\w+)");
             if (match.Success)

@@ -44,12 +44,12 @@ public class HealthCheckTests : IDisposable
             await Task.Delay(500);
         }
         Assert.Equal("Failed", database.Tasks.Single(t => t.Id == taskId).State);
+        var log = await scope.ServiceProvider.GetRequiredService<ITaskLoggingService>().TryGetTaskLog(taskId);
+        var healthy = log.Single().TaskLogEntryChildren.Single(entry => entry.Title.EndsWith("web-1"));
+        Assert.True(healthy.Status == "Success", string.Join("\n", healthy.TaskLogEntryElements.Select(element => element.Details)));
         var targets = database.Targets.OrderBy(t => t.Name).ToList();
         Assert.Contains("\"Status\":\"Healthy\"", targets[0].Json);
         Assert.Contains("\"Status\":\"Unavailable\"", targets[1].Json);
-        var log = await scope.ServiceProvider.GetRequiredService<ITaskLoggingService>().TryGetTaskLog(taskId);
-        var healthy = log.Single().TaskLogEntryChildren.Single(entry => entry.Title.EndsWith("web-1"));
-        Assert.Equal("Success", healthy.Status);
         Assert.Contains(healthy.TaskLogEntryElements, element => element.Details.StartsWith("Agent version: "));
         // the next check is queued
         Assert.Single(database.Tasks, t => t.Name == "Health" && t.State == "Queued");
