@@ -193,6 +193,15 @@ public class DeploymentTests : IDisposable
     }
 
     [Fact]
+    public async Task QueuedDeploymentWaitsUntilItsDeploymentAndHistoryAreWritten()
+    {
+        // DeploymentController saves the task before its deployment and history; the Worker polls in between
+        var releaseId = await CreateReleaseAsync("5.0", Step("Quick", "Script", "\"ActionExecutionLocation\":\"Server\",\"ActionScriptScriptBody\":\"Write-Output 'ok'\""));
+        var (taskId, _) = await QueueAsync(releaseId, pauseAfterTask: TimeSpan.FromSeconds(7));
+        Assert.Equal("Success", await WaitForStateAsync(taskId, "Success", "Failed"));
+    }
+
+    [Fact]
     public async Task TasksAreCancelledWhileQueuedOrUntrackedButNotOnceStepsRun()
     {
         var releaseId = await CreateReleaseAsync("4.0", Step("Slow", "Script", "\"ActionExecutionLocation\":\"Server\",\"ActionScriptScriptBody\":\"Start-Sleep -Seconds 8\""));
@@ -298,14 +307,15 @@ public class DeploymentTests : IDisposable
     }
 
     /// <summary>The task, deployment and history rows that J85 writes for a deployment to Dev.</summary>
-    private async Task<(int TaskId, int DeploymentId)> QueueAsync(int releaseId, string state = "Queued")
+    private async Task<(int TaskId, int DeploymentId)> QueueAsync(int releaseId, string state = "Queued", TimeSpan pauseAfterTask = default)
     {
         await using var context = server.Database.CreateContext();
         var release = await context.Releases.FindAsync(releaseId);
         var task = new Data.Models.Task { Name = "Deploy", Description = $"Deploy Shop release {release!.Version} to Dev", State = state, Queued = DateTimeOffset.UtcNow, ProjectId = projectId, EnvironmentId = devId };
-        await using var transaction = await context.Database.BeginTransactionAsync();
+        await using var transaction = pauseAfterTask == default ? await context.Database.BeginTransactionAsync() : null;
         context.Tasks.Add(task);
         await context.SaveChangesAsync();
+        await Task.Delay(pauseAfterTask);
         var deployment = new Deployment { ProjectId = projectId, EnvironmentId = devId, ReleaseId = releaseId, TaskId = task.Id, Json = "{}", Created = DateTimeOffset.UtcNow, CreatedBy = "admin" };
         context.DeploymentHistories.Add(new DeploymentHistory
         {
@@ -313,7 +323,7 @@ public class DeploymentTests : IDisposable
             DeployedBy = "admin", CreatedOn = DateTimeOffset.UtcNow, QueuedOn = task.Queued, TaskState = state, TaskId = task.Id
         });
         await context.SaveChangesAsync();
-        await transaction.CommitAsync();
+        if (transaction != null) await transaction.CommitAsync();
         return (task.Id, deployment.Id);
     }
 

@@ -74,6 +74,8 @@ public class DeploymentService : IDeploymentService
             var context = scope.ServiceProvider.GetRequiredService<pelvariaContext>();
             var task = await context.Tasks.FirstOrDefaultAsync(t => t.Id == deploymentTaskId, token);
             if (task == null || task.State != "Queued") return;
+            // a queued deployment writes its task, then its deployment, then its history: it waits until all are there
+            if (!await context.DeploymentHistories.AnyAsync(h => h.TaskId == deploymentTaskId, token)) return;
 
             task.State = "InProgress";
             task.Started = DateTimeOffset.UtcNow;
