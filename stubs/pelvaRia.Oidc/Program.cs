@@ -29,13 +29,7 @@ public static class OidcProvider
             ["issuer"] = Issuer(request),
             ["authorization_endpoint"] = Issuer(request) + "/authorize",
             ["token_endpoint"] = Issuer(request) + "/token",
-            ["jwks_uri"] = Issuer(request) + "/jwks",
-            ["response_types_supported"] = new[] { "code" },
-            ["response_modes_supported"] = new[] { "query", "form_post" },
-            ["subject_types_supported"] = new[] { "public" },
-            ["id_token_signing_alg_values_supported"] = new[] { "RS256" },
-            ["scopes_supported"] = new[] { "openid", "profile", "email" },
-            ["code_challenge_methods_supported"] = new[] { "S256" }
+            ["jwks_uri"] = Issuer(request) + "/jwks"
         }));
 
         app.MapGet("/jwks", () =>
@@ -56,14 +50,10 @@ public static class OidcProvider
             var code = Base64Url(RandomNumberGenerator.GetBytes(24));
             codes[code] = (clientId, redirectUri, query["nonce"].FirstOrDefault(), query["code_challenge"].FirstOrDefault());
             var state = query["state"].ToString();
-            if (query["response_mode"] == "form_post")
-            {
-                var form = $"<html><body onload=\"document.forms[0].submit()\"><form method=\"post\" action=\"{WebUtility.HtmlEncode(redirectUri)}\">"
-                    + $"<input type=\"hidden\" name=\"code\" value=\"{code}\"/><input type=\"hidden\" name=\"state\" value=\"{WebUtility.HtmlEncode(state)}\"/>"
-                    + "</form></body></html>";
-                return Results.Content(form, "text/html");
-            }
-            return Results.Redirect($"{redirectUri}{(redirectUri.Contains('?') ? '&' : '?')}code={code}&state={Uri.EscapeDataString(state)}");
+            var form = $"<html><body onload=\"document.forms[0].submit()\"><form method=\"post\" action=\"{WebUtility.HtmlEncode(redirectUri)}\">"
+                + $"<input type=\"hidden\" name=\"code\" value=\"{code}\"/><input type=\"hidden\" name=\"state\" value=\"{WebUtility.HtmlEncode(state)}\"/>"
+                + "</form></body></html>";
+            return Results.Content(form, "text/html");
         });
 
         app.MapPost("/token", async (HttpRequest request) =>

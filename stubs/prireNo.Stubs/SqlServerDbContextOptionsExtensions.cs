@@ -32,18 +32,6 @@ public class SerializableTransactionInterceptor : DbTransactionInterceptor
 {
     private const string Lock = "SELECT pg_advisory_xact_lock(7294511)";
 
-    public override InterceptionResult<DbTransaction> TransactionStarting(
-        DbConnection connection, TransactionStartingEventData eventData, InterceptionResult<DbTransaction> result)
-    {
-        if (eventData.IsolationLevel != IsolationLevel.Serializable) return result;
-        var transaction = connection.BeginTransaction(IsolationLevel.ReadCommitted);
-        using var command = connection.CreateCommand();
-        command.Transaction = transaction;
-        command.CommandText = Lock;
-        command.ExecuteNonQuery();
-        return InterceptionResult<DbTransaction>.SuppressWithResult(transaction);
-    }
-
     public override async ValueTask<InterceptionResult<DbTransaction>> TransactionStartingAsync(
         DbConnection connection, TransactionStartingEventData eventData, InterceptionResult<DbTransaction> result,
         CancellationToken cancellationToken = default)
@@ -85,9 +73,7 @@ public class TransactSqlMigrationsSqlGenerator : NpgsqlMigrationsSqlGenerator
         IModel? model = null,
         MigrationsSqlGenerationOptions options = MigrationsSqlGenerationOptions.Default)
     {
-        var columns = operations.OfType<CreateTableOperation>().SelectMany(t => t.Columns)
-            .Concat<ColumnOperation>(operations.OfType<ColumnOperation>());
-        foreach (var column in columns)
+        foreach (var column in operations.OfType<CreateTableOperation>().SelectMany(t => t.Columns))
         {
             column.ComputedColumnSql = QuoteBrackets(column.ComputedColumnSql);
         }

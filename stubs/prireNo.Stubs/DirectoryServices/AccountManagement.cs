@@ -10,10 +10,9 @@ using System.Text.Json;
 
 namespace System.DirectoryServices.AccountManagement;
 
-public enum ContextType { Machine = 0, Domain = 1, ApplicationDirectory = 2 }
+public enum ContextType { Machine = 0, Domain = 1 }
 
-[Flags]
-public enum ContextOptions { Negotiate = 1, SimpleBind = 2, SecureSocketLayer = 4, Signing = 8, Sealing = 16, ServerBind = 32 }
+public enum ContextOptions { SimpleBind = 2 }
 
 public class PrincipalServerDownException : Exception
 {
