@@ -45,20 +45,14 @@ public class Worker : BackgroundService
                         .OrderBy(x => x.Queued)
                         .Select(x => x.Id)
                         .ToListAsync(stoppingToken);
+                    foreach (var finished in _running.Where(r => r.Value.IsCompleted).Select(r => r.Key).ToList())
+                    {
+                        _running.TryRemove(finished, out _);
+                    }
                     foreach (var taskId in queued.Where(id => !_running.ContainsKey(id)))
                     {
                         _logger.LogInformation("Starting deployment task with id: {TaskId}", taskId);
-                        _running[taskId] = Task.Run(async () =>
-                        {
-                            try
-                            {
-                                await _deploymentService.TryExecuteDeployment(taskId, stoppingToken);
-                            }
-                            finally
-                            {
-                                _running.TryRemove(taskId, out _);
-                            }
-                        }, CancellationToken.None);
+                        _running[taskId] = Task.Run(() => _deploymentService.TryExecuteDeployment(taskId, stoppingToken), CancellationToken.None);
                     }
                 }
             }

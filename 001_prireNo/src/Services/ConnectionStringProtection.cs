@@ -1,5 +1,6 @@
 using System.Security.Cryptography;
 using System.Text;
+using prireNo.DataProtection;
 
 namespace prireNo.Services;
 
@@ -18,6 +19,5 @@ public static class ConnectionStringProtection
         => Prefix + Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(connectionString), null, DataProtectionScope.LocalMachine));
 
     public static string Decrypt(string protectedConnectionString)
-        => Encoding.UTF8.GetString(ProtectedData.Unprotect(
-            Convert.FromBase64String(protectedConnectionString[Prefix.Length..]), null, DataProtectionScope.LocalMachine));
+        => DataProtectionUtility.DecryptMasterKeyViaDPAPI(protectedConnectionString[Prefix.Length..]);
 }

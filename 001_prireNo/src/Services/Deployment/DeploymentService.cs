@@ -75,12 +75,12 @@ public class DeploymentService : IDeploymentService
             var task = await context.Tasks.FirstOrDefaultAsync(t => t.Id == deploymentTaskId, token);
             if (task == null || task.State != "Queued") return;
             // a queued deployment writes its task, then its deployment, then its history: it waits until all are there
-            if (!await context.DeploymentHistories.AnyAsync(h => h.TaskId == deploymentTaskId, token)) return;
+            var history = await context.DeploymentHistories.FirstOrDefaultAsync(h => h.TaskId == deploymentTaskId, token);
+            if (history == null) return;
 
             task.State = "InProgress";
             task.Started = DateTimeOffset.UtcNow;
-            var history = await context.DeploymentHistories.FirstOrDefaultAsync(h => h.TaskId == deploymentTaskId, token);
-            if (history != null) history.TaskState = "InProgress";
+            history.TaskState = "InProgress";
             await context.SaveChangesAsync(CancellationToken.None);
 
             run.Log = new TaskLogEntry

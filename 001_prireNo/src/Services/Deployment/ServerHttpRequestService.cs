@@ -15,9 +15,6 @@ public class ServerHttpRequestService
     private readonly IHttpClientFactory _httpClientFactory;
     private readonly ILogger<ServerHttpRequestService> _logger;
 
-    /// <summary>
-    /// Creates the service.
-    /// </summary>
     public ServerHttpRequestService(IHttpClientFactory httpClientFactory, ILogger<ServerHttpRequestService> logger)
     {
         _httpClientFactory = httpClientFactory;

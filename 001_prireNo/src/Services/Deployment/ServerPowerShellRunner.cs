@@ -11,15 +11,10 @@ public class ServerPowerShellRunner
 {
     private const int MaxOutputLength = 64 * 1024;
     private readonly ILogger<ServerPowerShellRunner> _logger;
-    private readonly IConfiguration _configuration;
 
-    /// <summary>
-    /// Creates the runner.
-    /// </summary>
-    public ServerPowerShellRunner(ILogger<ServerPowerShellRunner> logger, IConfiguration configuration)
+    public ServerPowerShellRunner(ILogger<ServerPowerShellRunner> logger)
     {
         _logger = logger;
-        _configuration = configuration;
     }
 
     /// <summary>
@@ -64,7 +59,7 @@ public class ServerPowerShellRunner
             catch (Exception ex) when (ex is Win32Exception or InvalidOperationException)
             {
                 _logger.LogError(ex, "PowerShell could not be started from {Executable}.", executable);
-                return new ExecutePowerShellScriptResponse { Success = false, ErrorMessage = $"PowerShell could not be started from '{executable}': {ex.Message}. Install PowerShell 7 (pwsh) or set PowerShell:Path." };
+                return new ExecutePowerShellScriptResponse { Success = false, ErrorMessage = $"PowerShell could not be started from '{executable}': {ex.Message}. Install PowerShell 7 (pwsh)." };
             }
 
             var stdoutTask = process.StandardOutput.ReadToEndAsync();
@@ -115,14 +110,8 @@ public class ServerPowerShellRunner
         }
     }
 
-    private string ResolveExecutable()
+    private static string ResolveExecutable()
     {
-        var configured = _configuration["PowerShell:Path"];
-        if (!string.IsNullOrWhiteSpace(configured))
-        {
-            return configured;
-        }
-
         var name = OperatingSystem.IsWindows() ? "pwsh.exe" : "pwsh";
         foreach (var directory in (Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator, StringSplitOptions.RemoveEmptyEntries))
         {

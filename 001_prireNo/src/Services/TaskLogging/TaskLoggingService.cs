@@ -14,9 +14,6 @@ public class TaskLoggingService : ITaskLoggingService
     private readonly ConcurrentDictionary<int, SemaphoreSlim> _locks = new();
     private readonly string _directory = Path.Combine(AppContext.BaseDirectory, "TaskLogs");
 
-    /// <summary>
-    /// Creates the service.
-    /// </summary>
     public TaskLoggingService(ILogger<TaskLoggingService> logger)
     {
         _logger = logger;

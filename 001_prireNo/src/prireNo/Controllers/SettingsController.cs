@@ -262,7 +262,7 @@ public class SettingsController : ControllerBase
     /// <summary>
     /// Encrypts a settings field and stores it as "cipherText|IV".
     /// </summary>
-    public static string EncryptField(EncryptionService encryptionService, string plaintext)
+    private static string EncryptField(EncryptionService encryptionService, string plaintext)
     {
         var iv = encryptionService.GenerateIV();
         var cipherText = encryptionService.Encrypt(plaintext, iv);

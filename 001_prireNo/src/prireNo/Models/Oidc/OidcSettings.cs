@@ -9,7 +9,5 @@ public class OidcSettings
 
     public bool Enabled { get; set; }
     public string? Authority { get; set; }
-    public string? ClientId { get; set; }
-    public string? ClientSecret { get; set; }
     public string? DisplayName { get; set; }
 }
