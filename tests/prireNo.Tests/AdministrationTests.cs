@@ -33,23 +33,6 @@ public class AdministrationTests : IDisposable
         return await response.Content.ReadFromJsonAsync<JsonElement>();
     }
 
-    /// <summary>A client of the given host signed in as the seeded admin, or as a new user "viewer" who holds no role.</summary>
-    private static async Task<HttpClient> CreateClientAsync(WebApplicationFactory<Program> host, string userName)
-    {
-        using var scope = host.Services.CreateScope();
-        var users = scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>();
-        var user = await users.FindByNameAsync(userName);
-        if (user == null)
-        {
-            user = new ApplicationUser { UserName = userName, AuthenticationSource = AuthenticationSource.Local, Created = DateTime.UtcNow };
-            await users.CreateAsync(user);
-        }
-        var (_, rawToken) = await scope.ServiceProvider.GetRequiredService<IAccessTokenService>().CreateAsync(user.Id, "tests", null);
-        var client = host.CreateClient();
-        client.DefaultRequestHeaders.Authorization = new("Bearer", rawToken);
-        return client;
-    }
-
     /// <summary>Runs a hosted worker's cycle now, as a start of the server does.</summary>
     private static async Task RunWorkerCycleAsync<TWorker>(IServiceProvider services) where TWorker : BackgroundService
     {
@@ -68,7 +51,7 @@ public class AdministrationTests : IDisposable
     public async Task MaintenanceModeBlocksOtherUsersWritesButNotReadsAdministratorsOrTheToggleAndIsAudited()
     {
         var admin = await server.CreateAdminClientAsync();
-        var viewer = await CreateClientAsync(server, "viewer");
+        var viewer = await UserClients.CreateUserClientAsync(server, "viewer", null);
 
         var state = await Json(await admin.PutAsJsonAsync("/api/Settings/maintenance-mode", new { enabled = true, message = "Upgrade" }));
         Assert.True(state.GetProperty("enabled").GetBoolean());
@@ -143,7 +126,7 @@ public class AdministrationTests : IDisposable
     public async Task DiagnosticsShowTheServerAndItsLogsToAdministratorsOnly()
     {
         var admin = await server.CreateAdminClientAsync();
-        var viewer = await CreateClientAsync(server, "viewer");
+        var viewer = await UserClients.CreateUserClientAsync(server, "viewer", null);
 
         var diagnostics = await Json(await admin.GetAsync("/api/Diagnostics"));
         Assert.Equal(2, diagnostics.GetProperty("userCount").GetInt32());
@@ -159,7 +142,7 @@ public class AdministrationTests : IDisposable
     public async Task LicenceNotSignedByTheVendorIsStoredButLeavesTheServerNonCompliant()
     {
         var admin = await server.CreateAdminClientAsync();
-        var viewer = await CreateClientAsync(server, "viewer");
+        var viewer = await UserClients.CreateUserClientAsync(server, "viewer", null);
         Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync("/api/License")).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync("/api/License/status")).StatusCode);
 
@@ -181,7 +164,7 @@ public class AdministrationTests : IDisposable
             Encoding.UTF8.GetBytes(Convert.ToBase64String(RandomNumberGenerator.GetBytes(32))), null, DataProtectionScope.LocalMachine));
         var host = server.WithWebHostBuilder(builder => builder.ConfigureAppConfiguration((_, configuration) =>
             configuration.AddInMemoryCollection(new Dictionary<string, string?> { ["MasterKey"] = protectedKey })));
-        var admin = await CreateClientAsync(host, "admin");
+        var admin = await UserClients.AdminClientAsync(host);
 
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -255,7 +238,7 @@ public class AdministrationTests : IDisposable
         {
             // as in a run from the output folder, the configuration is read from the appsettings.json the server writes
             var host = server.WithWebHostBuilder(builder => builder.UseContentRoot(AppContext.BaseDirectory));
-            var admin = await CreateClientAsync(host, "admin");
+            var admin = await UserClients.AdminClientAsync(host);
             Assert.Equal(720, (await Json(await admin.GetAsync("/api/Settings/session"))).GetProperty("sessionTimeoutMinutes").GetInt32());
             Assert.Equal(HttpStatusCode.OK, (await admin.PutAsJsonAsync("/api/Settings/session", new { sessionTimeoutMinutes = 480, slidingExpiration = false })).StatusCode);
             Assert.Equal(HttpStatusCode.OK, (await admin.PutAsJsonAsync("/api/Settings/authentication", new

@@ -200,7 +200,7 @@ public class CertificateLibraryTests : IDisposable
     public async Task UnknownCertificatesAnswer404AndChangesNeedAManager()
     {
         var client = await server.CreateAdminClientAsync();
-        var viewer = await PackageTests.ClientForNewUserAsync(server, "viewer", "ProjectViewer");
+        var viewer = await UserClients.CreateUserClientAsync(server, "viewer", "ProjectViewer");
         var added = await SelfSignedAsync(client, "roles.example.test");
 
         Assert.Equal(HttpStatusCode.NotFound, (await client.PutAsJsonAsync($"{Url}/999", new CertificateUpdateModel { Name = "x" })).StatusCode);

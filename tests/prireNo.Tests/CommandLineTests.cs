@@ -62,6 +62,7 @@ public class CommandLineTests : IClassFixture<FirstStartFixture>
         {
             using var client = new HttpClient { BaseAddress = address };
             Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("/api/Environment")).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/swagger/v1/swagger.json")).StatusCode);
             process.Kill();
             process.WaitForExit();
         }

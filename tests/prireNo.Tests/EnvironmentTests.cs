@@ -22,24 +22,6 @@ public class EnvironmentTests : IClassFixture<EnvironmentHost>
 
     public EnvironmentTests(EnvironmentHost host) => server = host.Server;
 
-    /// <summary>A client signed in as a new user whose team holds <paramref name="role"/> (on one environment if given).</summary>
-    internal static async Task<HttpClient> CreateUserClientAsync(ServerHost server, string name, string? role, int? environmentId = null)
-    {
-        using var scope = server.Services.CreateScope();
-        var user = new ApplicationUser { UserName = name, AuthenticationSource = AuthenticationSource.Local, Created = DateTime.UtcNow };
-        Assert.True((await scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>().CreateAsync(user)).Succeeded);
-        var team = new Team { Name = name, Created = DateTimeOffset.UtcNow };
-        team.Members.Add(new TeamMember { UserId = user.Id, Added = DateTimeOffset.UtcNow });
-        if (role != null) team.RoleAssignments.Add(new TeamRoleAssignment { Role = role, EnvironmentId = environmentId });
-        var context = scope.ServiceProvider.GetRequiredService<pelvariaContext>();
-        context.Teams.Add(team);
-        await context.SaveChangesAsync();
-        var (_, rawToken) = await scope.ServiceProvider.GetRequiredService<IAccessTokenService>().CreateAsync(user.Id, "tests", null);
-        var client = server.CreateClient();
-        client.DefaultRequestHeaders.Authorization = new("Bearer", rawToken);
-        return client;
-    }
-
     internal static async Task<int> CreateEnvironmentAsync(HttpClient client, string name)
     {
         var response = await client.PostAsJsonAsync("/api/Environment", new { name, description = "for tests" });
@@ -101,7 +83,7 @@ public class EnvironmentTests : IClassFixture<EnvironmentHost>
         var admin = await server.CreateAdminClientAsync();
         var own = await CreateEnvironmentAsync(admin, "Own");
         var other = await CreateEnvironmentAsync(admin, "Other");
-        var manager = await CreateUserClientAsync(server, "envmanager", "EnvironmentManager", own);
+        var manager = await UserClients.CreateUserClientAsync(server, "envmanager", "EnvironmentManager", own);
 
         var visible = await manager.GetFromJsonAsync<JsonElement>("/api/Environment");
         Assert.Equal(new[] { own }, visible.EnumerateArray().Select(e => e.GetProperty("id").GetInt32()));

@@ -23,7 +23,6 @@ public class HealthCheckTests : IDisposable
         int taskId;
         using (var context = server.Database.CreateContext())
         {
-            context.Database.Migrate();
             const string json = "{\"Health\":{\"Status\":\"Unknown\"}}";
             context.Targets.AddRange(
                 new Target { Name = "web-1", Hostname = "127.0.0.1", Port = agent.Port, Thumbprint = agent.Thumbprint, Json = json },

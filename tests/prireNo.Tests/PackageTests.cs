@@ -144,34 +144,13 @@ public class PackageTests : IDisposable
     [Fact]
     public async Task UploadNeedsContributorAndBrowsingNeedsAProjectRole()
     {
-        var nobody = await ClientForNewUserAsync(server, "nobody", null);
-        var contributor = await ClientForNewUserAsync(server, "contributor", "ProjectContributor");
+        var nobody = await UserClients.CreateUserClientAsync(server, "nobody", null);
+        var contributor = await UserClients.CreateUserClientAsync(server, "contributor", "ProjectContributor");
 
         Assert.Equal(HttpStatusCode.Forbidden, (await nobody.GetAsync("/api/Package?pageNumber=1")).StatusCode);
         Assert.Equal(HttpStatusCode.Forbidden, (await nobody.PostAsync("/api/Package", Form(Nupkg("Tests.Roles", "1.0.0"), "x.nupkg"))).StatusCode);
         var package = await UploadAsync(contributor, "Tests.Roles", "1.0.0");
         Assert.Equal(HttpStatusCode.OK, (await contributor.GetAsync($"/api/Package/download?id={package.Id}")).StatusCode);
         Assert.Equal(HttpStatusCode.Forbidden, (await nobody.DeleteAsync($"/api/Package?id={package.Id}")).StatusCode);
-    }
-
-    /// <summary>A client for a new local user, in a team holding the given global role (none when null).</summary>
-    internal static async Task<HttpClient> ClientForNewUserAsync(ServerHost server, string userName, string? globalRole)
-    {
-        using var scope = server.Services.CreateScope();
-        var user = new ApplicationUser { UserName = userName, AuthenticationSource = AuthenticationSource.Local, Created = DateTime.UtcNow };
-        Assert.True((await scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>().CreateAsync(user, "Pa55word!x")).Succeeded);
-        if (globalRole != null)
-        {
-            var context = scope.ServiceProvider.GetRequiredService<pelvariaContext>();
-            var team = new Team { Name = userName + " team", Created = DateTimeOffset.UtcNow };
-            team.RoleAssignments.Add(new TeamRoleAssignment { Role = globalRole });
-            team.Members.Add(new TeamMember { UserId = user.Id, Added = DateTimeOffset.UtcNow });
-            context.Teams.Add(team);
-            await context.SaveChangesAsync();
-        }
-        var (_, rawToken) = await scope.ServiceProvider.GetRequiredService<IAccessTokenService>().CreateAsync(user.Id, "tests", null);
-        var client = server.CreateClient();
-        client.DefaultRequestHeaders.Authorization = new("Bearer", rawToken);
-        return client;
     }
 }

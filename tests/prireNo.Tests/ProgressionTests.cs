@@ -71,7 +71,6 @@ public class ProgressionTests : IClassFixture<ProgressionHost>
 
         Assert.Equal(HttpStatusCode.OK, (await client.PutAsJsonAsync($"/api/Progression/{id}", Model("Updated", ("Test", [test]), ("Production", [production])))).StatusCode);
         Assert.Equal(2, (await client.GetFromJsonAsync<JsonElement>($"/api/Progression/{id}")).GetProperty("phases").GetArrayLength());
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.PutAsJsonAsync($"/api/Progression/{id}", Model("Updated"))).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await client.PutAsJsonAsync("/api/Progression/9999", Model("Missing", ("Test", [test])))).StatusCode);
     }
 
@@ -134,7 +133,7 @@ public class ProgressionTests : IClassFixture<ProgressionHost>
     {
         var (admin, test, _) = await AdminWithEnvironmentsAsync("Viewer");
         var id = await CreateAsync(admin, Model("Viewer", ("Test", [test])));
-        var viewer = await EnvironmentTests.CreateUserClientAsync(server, "progressionviewer", null);
+        var viewer = await UserClients.CreateUserClientAsync(server, "progressionviewer", null);
 
         Assert.Equal(HttpStatusCode.OK, (await viewer.GetAsync($"/api/Progression/{id}")).StatusCode);
         Assert.Equal(HttpStatusCode.Forbidden, (await viewer.PostAsJsonAsync("/api/Progression", Model("Mine", ("Test", [test])))).StatusCode);

@@ -1,12 +1,10 @@
 using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using prireNo.Data.Models;
-using prireNo.Services.AccessToken;
 
 namespace prireNo.Tests;
 
@@ -49,15 +47,7 @@ public sealed class ServerHost : WebApplicationFactory<Program>
     }
 
     /// <summary>A client signed in as the seeded admin through a personal access token.</summary>
-    public async Task<HttpClient> CreateAdminClientAsync()
-    {
-        using var scope = Services.CreateScope();
-        var admin = await scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>().FindByNameAsync("admin");
-        var (_, rawToken) = await scope.ServiceProvider.GetRequiredService<IAccessTokenService>().CreateAsync(admin!.Id, "tests", null);
-        var client = CreateClient();
-        client.DefaultRequestHeaders.Authorization = new("Bearer", rawToken);
-        return client;
-    }
+    public Task<HttpClient> CreateAdminClientAsync() => UserClients.AdminClientAsync(this);
 
     protected override void Dispose(bool disposing)
     {

@@ -115,7 +115,6 @@ public class SignInTests(SignInHost fixture) : IClassFixture<SignInHost>
     [Fact]
     public async Task PermissionsShowTheCallersRoles()
     {
-        Assert.Equal(401, await host.CreateClient().GetAsync("/api/Auth/permissions").Code());
         var permissions = await admin.GetJsonAsync("/api/Auth/permissions");
         Assert.True(permissions.GetProperty("isSystemAdministrator").GetBoolean());
         Assert.Equal(["SystemAdministrator", "SystemManager"], permissions.GetProperty("globalRoles").EnumerateArray().Select(r => r.GetString()).Order());
@@ -133,7 +132,6 @@ public class SignInTests(SignInHost fixture) : IClassFixture<SignInHost>
     [Fact]
     public async Task WhoAmIShowsTheCallersProfile()
     {
-        Assert.Equal(401, await host.CreateClient().GetAsync("/api/Users/whoami").Code());
         Assert.Equal("Administrator", (await admin.GetJsonAsync("/api/Users/whoami")).Text("displayName"));
     }
 

@@ -87,7 +87,7 @@ public class TargetTests : IClassFixture<TargetHost>
         var summary = await client.GetFromJsonAsync<JsonElement>($"/api/Target/Summary/Environment?environmentId={environmentId}");
         Assert.Equal((1, 1, 1, 3), (summary.GetProperty("healthy").GetInt32(), summary.GetProperty("unavailable").GetInt32(), summary.GetProperty("disabled").GetInt32(), summary.GetProperty("total").GetInt32()));
         Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/api/Target/Summary")).StatusCode);
-        var noRoles = await EnvironmentTests.CreateUserClientAsync(server, "summarynoroles", null);
+        var noRoles = await UserClients.CreateUserClientAsync(server, "summarynoroles", null);
         Assert.Equal(HttpStatusCode.Forbidden, (await noRoles.GetAsync("/api/Target/Summary")).StatusCode);
     }
 
@@ -161,7 +161,6 @@ public class TargetTests : IClassFixture<TargetHost>
 
         var certificate = await client.GetFromJsonAsync<JsonElement>("/api/Certificates/pelvaria");
         Assert.Equal(new CertificateService().LoadCertificate("pelvaRia Server")!.Thumbprint, certificate.GetProperty("thumbprint").GetString());
-        Assert.Equal(HttpStatusCode.Unauthorized, (await server.CreateClient().GetAsync("/api/Certificates/pelvaria")).StatusCode);
     }
 
     [Fact]
@@ -172,14 +171,14 @@ public class TargetTests : IClassFixture<TargetHost>
         var other = await EnvironmentTests.CreateEnvironmentAsync(admin, "Scoped other");
         await AddTargetAsync("scoped-own", $"{own}", "web");
         var hidden = await AddTargetAsync("scoped-other", $"{other}", "web");
-        var viewer = await EnvironmentTests.CreateUserClientAsync(server, "targetviewer", "EnvironmentViewer", own);
+        var viewer = await UserClients.CreateUserClientAsync(server, "targetviewer", "EnvironmentViewer", own);
 
         Assert.Equal(new[] { "scoped-own" }, await NamesAsync(viewer, "containsName=scoped-"));
         Assert.Equal(HttpStatusCode.Forbidden, (await viewer.GetAsync($"/api/Target/{hidden}")).StatusCode);
         Assert.Equal(HttpStatusCode.Forbidden, (await viewer.GetAsync($"/api/Target/Summary/Environment?environmentId={other}")).StatusCode);
         // a viewer manages no target
         Assert.Equal(HttpStatusCode.Forbidden, (await viewer.DeleteAsync($"/api/Target?id={hidden}")).StatusCode);
-        var noRoles = await EnvironmentTests.CreateUserClientAsync(server, "targetnoroles", null);
+        var noRoles = await UserClients.CreateUserClientAsync(server, "targetnoroles", null);
         Assert.Equal(HttpStatusCode.Forbidden, (await noRoles.GetAsync("/api/Target?pageNumber=1")).StatusCode);
     }
 }

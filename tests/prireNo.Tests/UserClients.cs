@@ -43,6 +43,21 @@ public static class UserClients
         return await TokenClientAsync(server, admin!.Id);
     }
 
+    /// <summary>A client signed in as a new user whose team holds <paramref name="role"/> (on one environment if given).</summary>
+    public static async Task<HttpClient> CreateUserClientAsync(ServerHost server, string name, string? role, int? environmentId = null)
+    {
+        using var scope = server.Services.CreateScope();
+        var user = new ApplicationUser { UserName = name, AuthenticationSource = AuthenticationSource.Local, Created = DateTime.UtcNow };
+        Assert.True((await scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>().CreateAsync(user)).Succeeded);
+        var team = new Team { Name = name, Created = DateTimeOffset.UtcNow };
+        team.Members.Add(new TeamMember { UserId = user.Id, Added = DateTimeOffset.UtcNow });
+        if (role != null) team.RoleAssignments.Add(new TeamRoleAssignment { Role = role, EnvironmentId = environmentId });
+        var context = scope.ServiceProvider.GetRequiredService<pelvariaContext>();
+        context.Teams.Add(team);
+        await context.SaveChangesAsync();
+        return await TokenClientAsync(server, user.Id);
+    }
+
     public static async Task<HttpClient> TokenClientAsync<T>(WebApplicationFactory<T> server, string userId) where T : class
     {
         using var scope = server.Services.CreateScope();
