@@ -75,8 +75,9 @@ public class CommandLineTests : IClassFixture<FirstStartFixture>
     }
 
     [Fact]
-    public void ReplaceCertificateGeneratesANewOne()
+    public async Task ReplaceCertificateGeneratesANewOneThatTheServerThenUses()
     {
+        var adminPassword = Regex.Match(await fixture.FirstStartAsync(), "Password: (\\S+)").Groups[1].Value;
         var first = Server.Run("-replace-certificate");
         var second = Server.Run("-replace-certificate");
 
@@ -85,6 +86,17 @@ public class CommandLineTests : IClassFixture<FirstStartFixture>
             .Select(output => Regex.Match(output, "New certificate thumbprint: ([0-9A-F]{40})").Groups[1].Value).ToList();
         Assert.All(thumbprints, thumbprint => Assert.NotEmpty(thumbprint));
         Assert.NotEqual(thumbprints[0], thumbprints[1]);
+        var store = Path.Combine(Server.Folder, "home", ".dotnet", "corefx", "cryptography", "x509stores", "pelvaria");
+        Assert.Equal([thumbprints[1] + ".pfx"], Directory.GetFiles(store).Select(Path.GetFileName));
+
+        var (process, _, address) = await Server.StartAsync();
+        using (process)
+        {
+            using var client = new HttpClient { BaseAddress = address };
+            Assert.Equal(200, await UserClients.LoginAsync(client, "admin", adminPassword).Code());
+            Assert.Equal(thumbprints[1], (await client.GetJsonAsync("/api/Certificates/pelvaria")).Text("thumbprint"));
+            process.Kill();
+        }
     }
 
     [Fact]

@@ -86,6 +86,7 @@ namespace prireNo.Services.Certificate
         {
             var store = new X509Store("pelvaRia", Location);
             store.Open(OpenFlags.MaxAllowed);
+            store.RemoveRange(store.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, certificate.Subject, false));
             store.Add(certificate);
             store.Close();
         }
