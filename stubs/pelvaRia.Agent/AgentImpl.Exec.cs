@@ -84,8 +84,8 @@ public sealed partial class AgentImpl
                 }
             }
 
-            var stdout = Mask(await stdoutTask, request.SensitiveEnvVars.Values);
-            var stderr = Mask(await stderrTask, request.SensitiveEnvVars.Values).TrimEnd();
+            var stdout = await stdoutTask;
+            var stderr = (await stderrTask).TrimEnd();
             Console.WriteLine($"Script: deployment {request.DeploymentId} finished, "
                 + (timedOut ? $"timed out after {timeout} s" : $"exit code {process.ExitCode}"));
             if (timedOut)
@@ -110,15 +110,6 @@ public sealed partial class AgentImpl
         {
             File.Delete(script);
         }
-    }
-
-    private static string Mask(string text, IEnumerable<string> secrets)
-    {
-        foreach (var secret in secrets.Where(s => !string.IsNullOrEmpty(s)).OrderByDescending(s => s.Length))
-        {
-            text = text.Replace(secret, "********", StringComparison.Ordinal);
-        }
-        return text;
     }
 
     // ---- HTTP ----

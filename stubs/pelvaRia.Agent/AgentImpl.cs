@@ -1,7 +1,7 @@
 // Stand-in for the remote pelvaRia agent (the real one runs on Windows deployment targets). It is used on this Linux
 // machine so that the server's deployment and health-check code has a gRPC agent to talk to. IIS is not rebuilt.
 // This file: the thumbprint check, the nine health answers, package upload and extraction, variable substitution,
-// the plain config-transform answer, certificate installation and the plain IIS record.
+// configuration transforms (XDT), certificate installation and the plain IIS record.
 using System.IO.Compression;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -11,7 +11,9 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Text.RegularExpressions;
+using System.Xml;
 using Grpc.Core;
+using Microsoft.Web.XmlTransform;
 using prireNo;
 
 namespace pelvaRia.Agent;
@@ -402,12 +404,53 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
     public override Task<ConfigTransformResponse> TransformConfigurationFiles(ConfigTransformRequest request, ServerCallContext context)
     {
         Authorize(request.Thumbprint);
-        return Task.FromResult(new ConfigTransformResponse
+        static ConfigTransformResponse Fail(string message) => new() { Success = false, ErrorMessage = message };
+
+        var directory = ExtractionDirectory(request.DeploymentId, request.PackageIdentifier, request.PackageVersion);
+        if (!Directory.Exists(directory))
         {
-            Success = true,
-            FilesTransformed = 0,
-            Details = "XDT not available on stand-in",
-        });
+            return Task.FromResult(Fail($"package '{request.PackageIdentifier}.{request.PackageVersion}' has not been extracted for deployment {request.DeploymentId}"));
+        }
+        var transforms = new List<(string Transform, string Target)>();
+        if (request.AutoRunTransforms)
+        {
+            // X.config is transformed by its sibling X.<environment>.config
+            foreach (var target in Directory.GetFiles(directory, "*.config", SearchOption.AllDirectories))
+            {
+                var transform = Path.ChangeExtension(target, $"{request.EnvironmentName}.config");
+                if (File.Exists(transform))
+                {
+                    transforms.Add((transform, target));
+                }
+            }
+        }
+        foreach (var line in request.AdditionalTransforms.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+        {
+            var parts = line.Replace('\\', '/').Split("=>", 2, StringSplitOptions.TrimEntries);
+            transforms.Add((Path.Combine(directory, parts[0]), Path.Combine(directory, parts[^1])));
+        }
+
+        foreach (var (transform, target) in transforms)
+        {
+            try
+            {
+                using var document = new XmlTransformableDocument { PreserveWhitespace = true };
+                document.Load(target);
+                using var transformation = new XmlTransformation(transform);
+                if (!transformation.Apply(document))
+                {
+                    return Task.FromResult(Fail($"transform '{Path.GetRelativePath(directory, transform)}' could not be applied to '{Path.GetRelativePath(directory, target)}'"));
+                }
+                document.Save(target);
+            }
+            catch (Exception e) when (e is IOException or XmlException or XmlTransformationException)
+            {
+                return Task.FromResult(Fail($"transform '{Path.GetRelativePath(directory, transform)}' failed: {e.Message}"));
+            }
+        }
+        var details = string.Join(", ", transforms.Select(t => $"{Path.GetRelativePath(directory, t.Transform)} => {Path.GetRelativePath(directory, t.Target)}"));
+        Console.WriteLine($"Transform: {details} in {directory}");
+        return Task.FromResult(new ConfigTransformResponse { Success = true, FilesTransformed = transforms.Count, Details = details });
     }
 
     public override Task<InstallCertificateResponse> InstallCertificate(InstallCertificateRequest request, ServerCallContext context)

@@ -85,7 +85,9 @@ public class DeploymentTests : IDisposable
                 await using (var writer = new StreamWriter(zip.CreateEntry("I10Web.nuspec").Open()))
                     await writer.WriteAsync("<package><metadata><id>I10Web</id><version>1.0.0</version></metadata></package>");
                 await using (var writer = new StreamWriter(zip.CreateEntry("web.config").Open()))
-                    await writer.WriteAsync("<add greeting=\"#{Greeting}\" password=\"#{DbPassword}\" />");
+                    await writer.WriteAsync("<configuration><add greeting=\"#{Greeting}\" password=\"#{DbPassword}\" /></configuration>");
+                await using (var writer = new StreamWriter(zip.CreateEntry("web.Dev.config").Open()))
+                    await writer.WriteAsync("<configuration xmlns:xdt=\"http://schemas.microsoft.com/XML-Document-Transform\"><add environment=\"Dev\" xdt:Transform=\"SetAttributes(environment)\" /></configuration>");
             }
             await File.WriteAllBytesAsync(Path.Combine(AppContext.BaseDirectory, "Repository", "I10Web.1.0.0.nupkg"), package.ToArray());
             context.Packages.Add(new Package { PackageIdentification = "I10Web", Version = "1.0.0", FileName = "I10Web.1.0.0.nupkg", SizeInBytes = (int)package.Length, Created = DateTimeOffset.UtcNow });
@@ -98,7 +100,7 @@ public class DeploymentTests : IDisposable
             await context.SaveChangesAsync();
         }
         var releaseId = await CreateReleaseAsync("1.0.0",
-            Step("Deploy site", "IIS", "\"ActionPackagePackageId\":\"I10Web\",\"ActionPackageSubstituteVariablesInFiles\":\"web.config\",\"ActionIisWebSiteWebSiteName\":\"Shop\"", "web"),
+            Step("Deploy site", "IIS", "\"ActionPackagePackageId\":\"I10Web\",\"ActionPackageSubstituteVariablesInFiles\":\"web.config\",\"ActionPackageAutomaticallyRunConfigurationTransformationFiles\":true,\"ActionIisWebSiteWebSiteName\":\"Shop\"", "web"),
             Step("Smoke test", "Script", "\"ActionScriptScriptBody\":\"Write-Output \\\"#{Greeting} from #{EnvironmentName}, secret of $($env:DbPassword.Length) characters\\\"\"", "web"),
             Step("Notify", "http.request", $"\"ActionExecutionLocation\":\"Server\",\"ActionHttpUrl\":\"http://127.0.0.1:{hookPort}/done\",\"ActionHttpMethod\":\"POST\",\"ActionHttpBody\":\"#{{ProjectName}} #{{ReleaseVersion}} #{{EnvironmentName}}\""));
 
@@ -117,12 +119,12 @@ public class DeploymentTests : IDisposable
         var (taskId, deploymentId) = await QueueAsync(releaseId);
         Assert.Equal("Success", await WaitForStateAsync(taskId, "Success", "Failed"));
         var log = await client.GetStringAsync($"/api/TasksLog/{taskId}");
-        foreach (var text in new[] { "Deploy site", "Smoke test", "Notify", "Package I10Web.1.0.0.nupkg uploaded.", "Files with variables substituted: 1", "Status code 200" })
+        foreach (var text in new[] { "Deploy site", "Smoke test", "Notify", "Package I10Web.1.0.0.nupkg uploaded.", "Files with variables substituted: 1", "Files transformed: 1", "Status code 200" })
             Assert.Contains(text, log);
-        Assert.Contains("secret of", log);
+        Assert.Contains("Hello from Dev, secret of 6 characters", log);
         Assert.Equal("Shop 1.0.0 Dev", await hookBody);
         var config = await File.ReadAllTextAsync(Directory.GetFiles(agent.WorkRoot, "web.config", SearchOption.AllDirectories).Single());
-        Assert.Equal("<add greeting=\"Hello\" password=\"s3cret\" />", config);
+        Assert.Equal("<configuration><add greeting=\"Hello\" password=\"s3cret\" environment=\"Dev\" /></configuration>", config);
 
         // J87-J90: the deployment, its history and the dashboard
         Assert.Contains("\"taskState\":\"Success\"", await client.GetStringAsync($"/api/DeploymentHistory/Deployment?deploymentId={deploymentId}"));
