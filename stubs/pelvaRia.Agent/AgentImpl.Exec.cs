@@ -21,25 +21,16 @@ public sealed partial class AgentImpl
 
     // ---- PowerShell ----
 
-    private string? ResolvePwsh()
+    private static string ResolvePwsh()
     {
-        var pwsh = options.Pwsh;
-        if (!pwsh.Contains('/') && !pwsh.Contains('\\'))
-        {
-            return AgentOptions.FindOnPath(pwsh);
-        }
-        return File.Exists(pwsh) ? pwsh : null;
+        // Process.Start searches PATH; PowerShell installed as a dotnet tool need not be on it.
+        var tool = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".dotnet", "tools", "pwsh");
+        return File.Exists(tool) ? tool : "pwsh";
     }
 
     public override async Task<ExecutePowerShellScriptResponse> ExecutePowerShellScript(ExecutePowerShellScriptRequest request, ServerCallContext context)
     {
         Authorize(request.Thumbprint);
-        var pwsh = ResolvePwsh();
-        if (pwsh == null)
-        {
-            return new ExecutePowerShellScriptResponse { Success = false, ErrorMessage = $"pwsh not found ({options.Pwsh})" };
-        }
-
         var timeout = request.TimeoutSeconds <= 0 ? 60 : request.TimeoutSeconds;
         var workingDirectory = DeploymentDirectory(request.DeploymentId);
         Directory.CreateDirectory(workingDirectory);
@@ -48,7 +39,7 @@ public sealed partial class AgentImpl
 
         try
         {
-            var start = new ProcessStartInfo(pwsh)
+            var start = new ProcessStartInfo(ResolvePwsh())
             {
                 WorkingDirectory = workingDirectory,
                 RedirectStandardOutput = true,
@@ -125,12 +116,12 @@ public sealed partial class AgentImpl
             return Fail($"url '{request.Url}' is not an absolute http(s) URL");
         }
 
-        List<KeyValuePair<string, string>> headers;
-        List<(int From, int To)> expected;
+        Dictionary<string, string> headers;
+        List<int> expected;
         try
         {
-            headers = ParseHeaders(request.HeadersJson);
-            expected = ParseExpectedStatusCodes(request.ExpectedStatusCodes);
+            headers = string.IsNullOrWhiteSpace(request.HeadersJson) ? new() : JsonSerializer.Deserialize<Dictionary<string, string>>(request.HeadersJson)!;
+            expected = request.ExpectedStatusCodes.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(int.Parse).ToList();
         }
         catch (Exception e) when (e is JsonException or FormatException)
         {
@@ -190,7 +181,7 @@ public sealed partial class AgentImpl
         var elapsed = stopwatch.ElapsedMilliseconds;
 
         string? problem = null;
-        if (expected.Count > 0 && !expected.Any(r => status >= r.From && status <= r.To))
+        if (expected.Count > 0 && !expected.Contains(status))
         {
             problem = $"status {status} is not in the expected status codes '{request.ExpectedStatusCodes}'";
         }
@@ -212,71 +203,5 @@ public sealed partial class AgentImpl
         return problem == null
             ? new ExecuteHttpRequestResponse { Success = true, SuccessMessage = summary.ToString(), StatusCode = status, ElapsedMilliseconds = elapsed }
             : new ExecuteHttpRequestResponse { Success = false, ErrorMessage = $"{problem}; {summary}", StatusCode = status, ElapsedMilliseconds = elapsed };
-    }
-
-    private static List<KeyValuePair<string, string>> ParseHeaders(string json)
-    {
-        var headers = new List<KeyValuePair<string, string>>();
-        if (string.IsNullOrWhiteSpace(json))
-        {
-            return headers;
-        }
-        using var document = JsonDocument.Parse(json);
-        static string Text(JsonElement e) => e.ValueKind == JsonValueKind.String ? e.GetString()! : e.GetRawText();
-        static JsonElement? Field(JsonElement e, string name) =>
-            e.EnumerateObject().Where(p => p.Name.Equals(name, StringComparison.OrdinalIgnoreCase)).Select(p => (JsonElement?)p.Value).FirstOrDefault();
-
-        switch (document.RootElement.ValueKind)
-        {
-            case JsonValueKind.Object:
-                foreach (var property in document.RootElement.EnumerateObject())
-                {
-                    headers.Add(new(property.Name, Text(property.Value)));
-                }
-                break;
-            case JsonValueKind.Array:
-                foreach (var item in document.RootElement.EnumerateArray())
-                {
-                    var name = item.ValueKind == JsonValueKind.Object ? Field(item, "name") : null;
-                    if (name == null || string.IsNullOrWhiteSpace(Text(name.Value)))
-                    {
-                        throw new FormatException("headers_json array items must be objects with 'name' and 'value'");
-                    }
-                    var value = Field(item, "value");
-                    headers.Add(new(Text(name.Value), value == null ? "" : Text(value.Value)));
-                }
-                break;
-            default:
-                throw new FormatException("headers_json must be a JSON object or an array of {name, value}");
-        }
-        return headers;
-    }
-
-    private static List<(int From, int To)> ParseExpectedStatusCodes(string text)
-    {
-        var ranges = new List<(int, int)>();
-        foreach (var raw in text.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
-        {
-            var token = raw.ToLowerInvariant();
-            var dash = token.IndexOf('-');
-            if (token.Length == 3 && token.EndsWith("xx") && char.IsAsciiDigit(token[0]))
-            {
-                var hundred = (token[0] - '0') * 100;
-                ranges.Add((hundred, hundred + 99));
-            }
-            else if (dash > 0 && int.TryParse(token[..dash], out var from) && int.TryParse(token[(dash + 1)..], out var to) && from <= to)
-            {
-                ranges.Add((from, to));
-            }
-            else if (int.TryParse(token, out var code))
-            {
-                ranges.Add((code, code));
-            }
-            else
-            {
-                throw new FormatException($"expected_status_codes has an invalid entry '{raw}'");
-            }
-        }
-        return ranges;
     }
 }

@@ -95,28 +95,16 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
 
     private string ExtractionDirectory(int deploymentId, string identifier, string version)
     {
-        var name = $"{identifier}.{version}";
-        if (identifier.Length == 0 || name.IndexOfAny(['/', '\\']) >= 0 || name.Contains(".."))
-        {
-            throw new ArgumentException($"unsafe package identifier or version '{name}'");
-        }
-        return Path.Combine(DeploymentDirectory(deploymentId), name);
+        return Path.Combine(DeploymentDirectory(deploymentId), $"{identifier}.{version}");
     }
 
     public override async Task<PackageUploadResponse> UploadPackage(IAsyncStreamReader<PackageUploadRequest> requestStream, ServerCallContext context)
     {
-        if (!await requestStream.MoveNext(context.CancellationToken)
-            || requestStream.Current.PayloadCase != PackageUploadRequest.PayloadOneofCase.Header)
-        {
-            throw new RpcException(new Status(StatusCode.InvalidArgument, "the first upload message must be a header"));
-        }
+        // the header comes first, then the chunks
+        await requestStream.MoveNext(context.CancellationToken);
         var header = requestStream.Current.Header;
         Authorize(header.Thumbprint);
         var target = PackagePath(header.DeploymentId, header.PackageName);
-        if (Path.GetFileName(target).Length == 0)
-        {
-            return new PackageUploadResponse { Success = false, ErrorMessage = "package_name is empty" };
-        }
 
         Directory.CreateDirectory(Path.GetDirectoryName(target)!);
         var partial = target + ".partial";
@@ -124,17 +112,11 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
         try
         {
             long received = 0;
-            var extraHeader = false;
             using var hash = IncrementalHash.CreateHash(HashAlgorithmName.SHA256);
             await using (var file = new FileStream(partial, FileMode.Create, FileAccess.Write, FileShare.None, 1 << 16, useAsync: true))
             {
                 while (await requestStream.MoveNext(context.CancellationToken))
                 {
-                    if (requestStream.Current.PayloadCase != PackageUploadRequest.PayloadOneofCase.Chunk)
-                    {
-                        extraHeader = true;
-                        continue;
-                    }
                     var data = requestStream.Current.Chunk.Data.Memory;
                     hash.AppendData(data.Span);
                     await file.WriteAsync(data, context.CancellationToken);
@@ -144,11 +126,7 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
 
             var actual = Convert.ToHexString(hash.GetHashAndReset());
             string? error = null;
-            if (extraHeader)
-            {
-                error = "received a second header after the first message";
-            }
-            else if (received != header.TotalSizeBytes)
+            if (received != header.TotalSizeBytes)
             {
                 error = $"size mismatch for '{header.PackageName}': received {received} bytes, header declared {header.TotalSizeBytes}";
             }
@@ -229,7 +207,7 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
             Console.WriteLine($"Extract: {count} files from {package} into {destination}");
             return Task.FromResult(new PackageExtractResponse { Success = true, FilesExtracted = count });
         }
-        catch (Exception e) when (e is IOException or InvalidDataException or ArgumentException or UnauthorizedAccessException)
+        catch (Exception e) when (e is IOException or InvalidDataException or UnauthorizedAccessException)
         {
             return Task.FromResult(new PackageExtractResponse { Success = false, ErrorMessage = $"extraction failed: {e.Message}" });
         }
@@ -260,15 +238,7 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
     {
         static VariableSubstitutionResponse Fail(string message) => new() { Success = false, ErrorMessage = message };
 
-        string directory;
-        try
-        {
-            directory = Path.GetFullPath(ExtractionDirectory(request.DeploymentId, request.PackageIdentifier, request.PackageVersion));
-        }
-        catch (ArgumentException e)
-        {
-            return Fail(e.Message);
-        }
+        var directory = ExtractionDirectory(request.DeploymentId, request.PackageIdentifier, request.PackageVersion);
         if (!Directory.Exists(directory))
         {
             return Fail($"package '{request.PackageIdentifier}.{request.PackageVersion}' has not been extracted for deployment {request.DeploymentId}");
@@ -323,12 +293,7 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
             {
                 continue;
             }
-            var full = Path.GetFullPath(Path.Combine(directory, relative));
-            if (Path.IsPathRooted(relative) || Regex.IsMatch(relative, "^[A-Za-z]:")
-                || !full.StartsWith(directory + Path.DirectorySeparatorChar, StringComparison.Ordinal))
-            {
-                return Fail($"target file '{relative}' is not a relative path inside the package");
-            }
+            var full = Path.Combine(directory, relative);
             if (!File.Exists(full))
             {
                 return Fail($"target file '{relative}' was not found in {directory}");
@@ -339,14 +304,13 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
         var processed = 0;
         foreach (var (relative, full) in files)
         {
-            var bytes = File.ReadAllBytes(full);
-            var (text, encoding) = Decode(bytes);
+            var text = File.ReadAllText(full);
             var replaced = TokenPattern.Replace(text, m => values.TryGetValue(m.Groups[1].Value, out var v) ? v : m.Value);
             if (replaced == text)
             {
                 continue;
             }
-            File.WriteAllText(full, replaced, encoding);
+            File.WriteAllText(full, replaced);
             processed++;
         }
         Console.WriteLine($"Substitute: {processed} of {files.Count} files rewritten in {directory}");
@@ -371,32 +335,6 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
         using var aes = new AesGcm(key, 16);
         aes.Decrypt(iv, cipher[..^16], cipher[^16..], plain);
         return Encoding.UTF8.GetString(plain);
-    }
-
-    private static (string Text, Encoding Encoding) Decode(byte[] bytes)
-    {
-        Encoding? withBom = bytes switch
-        {
-            [0xEF, 0xBB, 0xBF, ..] => new UTF8Encoding(true),
-            [0xFF, 0xFE, 0x00, 0x00, ..] => new UTF32Encoding(false, true),
-            [0xFF, 0xFE, ..] => new UnicodeEncoding(false, true),
-            [0xFE, 0xFF, ..] => new UnicodeEncoding(true, true),
-            _ => null,
-        };
-        if (withBom != null)
-        {
-            var bom = withBom.GetPreamble().Length;
-            return (withBom.GetString(bytes, bom, bytes.Length - bom), withBom);
-        }
-        try
-        {
-            var utf8 = new UTF8Encoding(false, throwOnInvalidBytes: true);
-            return (utf8.GetString(bytes), utf8);
-        }
-        catch (DecoderFallbackException)
-        {
-            return (Encoding.Latin1.GetString(bytes), Encoding.Latin1);
-        }
     }
 
     // ---- Config transforms, certificates, IIS ----
@@ -437,10 +375,7 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
                 using var document = new XmlTransformableDocument { PreserveWhitespace = true };
                 document.Load(target);
                 using var transformation = new XmlTransformation(transform);
-                if (!transformation.Apply(document))
-                {
-                    return Task.FromResult(Fail($"transform '{Path.GetRelativePath(directory, transform)}' could not be applied to '{Path.GetRelativePath(directory, target)}'"));
-                }
+                transformation.Apply(document); // with no logger a failing transform throws
                 document.Save(target);
             }
             catch (Exception e) when (e is IOException or XmlException or XmlTransformationException)
@@ -459,14 +394,14 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
         try
         {
             var data = request.CertificateData.ToByteArray();
-            var password = request.CertificatePassword;
-            using var certificate = request.CertificateFormat.Trim().ToLowerInvariant() switch
+            var pem = Encoding.ASCII.GetString(data);
+            // the formats the server's certificate library stores: Pfx, Pem (with or without its key) or Der
+            using var certificate = request.CertificateFormat switch
             {
-                "" or "pfx" or "pkcs12" or "p12" => X509CertificateLoader.LoadPkcs12(data, password,
+                "Pfx" => X509CertificateLoader.LoadPkcs12(data, request.CertificatePassword,
                     X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet),
-                "pem" => LoadPem(Encoding.ASCII.GetString(data), password),
-                "der" or "cer" or "crt" => X509CertificateLoader.LoadCertificate(data),
-                _ => throw new ArgumentException($"unsupported certificate format '{request.CertificateFormat}'"),
+                "Pem" => pem.Contains("PRIVATE KEY") ? X509Certificate2.CreateFromPem(pem, pem) : X509Certificate2.CreateFromPem(pem),
+                _ => X509CertificateLoader.LoadCertificate(data),
             };
             using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadWrite);
@@ -478,17 +413,6 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
         {
             return Task.FromResult(new InstallCertificateResponse { Success = false, ErrorMessage = $"certificate install failed: {e.Message}" });
         }
-    }
-
-    private static X509Certificate2 LoadPem(string pem, string password)
-    {
-        if (!pem.Contains("PRIVATE KEY"))
-        {
-            return X509Certificate2.CreateFromPem(pem);
-        }
-        return string.IsNullOrEmpty(password)
-            ? X509Certificate2.CreateFromPem(pem, pem)
-            : X509Certificate2.CreateFromEncryptedPem(pem, pem, password);
     }
 
     public override async Task<SetIISPropertiesResponse> SetIISProperties(SetIISPropertiesRequest request, ServerCallContext context)
@@ -517,15 +441,7 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
             site = string.IsNullOrWhiteSpace(request.PackageIdentifier) ? "site" : request.PackageIdentifier;
         }
 
-        string physicalPath;
-        try
-        {
-            physicalPath = ExtractionDirectory(request.DeploymentId, request.PackageIdentifier, request.PackageVersion);
-        }
-        catch (ArgumentException)
-        {
-            physicalPath = DeploymentDirectory(request.DeploymentId);
-        }
+        var physicalPath = ExtractionDirectory(request.DeploymentId, request.PackageIdentifier, request.PackageVersion);
 
         var safeSite = string.Concat(site.Select(c => char.IsLetterOrDigit(c) || c is '-' or '_' or '.' ? c : '_'));
         var record = Path.Combine(options.WorkRoot, "iis", $"{request.DeploymentId}-{safeSite}.json");

@@ -14,8 +14,6 @@ public sealed class AgentOptions
     public int Port { get; set; } = 5443;
     public string TrustedServerThumbprint { get; set; } = "";
     public string WorkRoot { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), "agent-work");
-    public string? CertPath { get; set; }
-    public string Pwsh { get; set; } = DefaultPwsh();
     public X509Certificate2 Certificate { get; set; } = null!;
 
     public static AgentOptions Parse(string[] args)
@@ -40,12 +38,6 @@ public sealed class AgentOptions
                 case "--work-root":
                     options.WorkRoot = Path.GetFullPath(value);
                     break;
-                case "--cert":
-                    options.CertPath = Path.GetFullPath(value);
-                    break;
-                case "--pwsh":
-                    options.Pwsh = value;
-                    break;
                 default:
                     throw new ArgumentException($"unknown option '{name}'");
             }
@@ -54,26 +46,7 @@ public sealed class AgentOptions
         {
             throw new ArgumentException("--trusted-server-thumbprint is required");
         }
-        options.CertPath ??= Path.Combine(options.WorkRoot, "agent.pfx");
         return options;
-    }
-
-    private static string DefaultPwsh()
-    {
-        return FindOnPath("pwsh") ?? Path.Combine(
-            System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".dotnet", "tools", "pwsh");
-    }
-
-    public static string? FindOnPath(string name)
-    {
-        foreach (var dir in (System.Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator))
-        {
-            if (dir.Length > 0 && File.Exists(Path.Combine(dir, name)))
-            {
-                return Path.Combine(dir, name);
-            }
-        }
-        return null;
     }
 }
 
@@ -90,12 +63,12 @@ public static class Program
         {
             Console.Error.WriteLine($"error: {e.Message}");
             Console.Error.WriteLine("usage: pelvaRia.Agent --trusted-server-thumbprint <THUMBPRINT> [--port 5443] "
-                + "[--work-root <dir>] [--cert <pfx>] [--pwsh <path>]");
+                + "[--work-root <dir>]");
             return 2;
         }
 
         Directory.CreateDirectory(options.WorkRoot);
-        options.Certificate = LoadOrCreateCertificate(options.CertPath!);
+        options.Certificate = LoadOrCreateCertificate(Path.Combine(options.WorkRoot, "agent.pfx"));
 
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = [] });
         builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
@@ -118,7 +91,6 @@ public static class Program
         Console.WriteLine($"Agent certificate thumbprint: {options.Certificate.Thumbprint}");
         Console.WriteLine($"Listening on https://127.0.0.1:{options.Port} (HTTP/2, gRPC service agent.Agent)");
         Console.WriteLine($"Work root: {options.WorkRoot}");
-        Console.WriteLine($"pwsh: {options.Pwsh}");
         app.Run();
         return 0;
     }

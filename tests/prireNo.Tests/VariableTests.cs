@@ -45,7 +45,9 @@ public class VariableTests(VariablesDatabase host) : IClassFixture<VariablesData
         var created = await ProjectHost.JsonAsync(await client.PostAsJsonAsync($"/api/ProjectVariables/{id}", Variables(("Password", "p@ss", true))));
         var kept = await ProjectHost.JsonAsync(await client.PutAsJsonAsync($"/api/ProjectVariables/{id}", Variables(("Password", "", true))));
         var read = await GetAsync(client, $"/api/ProjectVariables/{id}");
-        Assert.All(new[] { created, kept, read }, v => Assert.Equal(JsonValueKind.Null, v.GetProperty("variables")[0].GetProperty("values")[0].GetProperty("value").ValueKind));
+        static JsonElement Value(JsonElement v) => v.GetProperty("variables")[0].GetProperty("values")[0].GetProperty("value");
+        Assert.All(new[] { created, kept }, v => Assert.NotEqual("p@ss", Value(v).GetString())); // answered as stored, encrypted
+        Assert.Equal(JsonValueKind.Null, Value(read).ValueKind);
         Assert.Equal("p@ss", await StoredValueAsync("Project", id)); // an empty value keeps the stored one
 
         var set = await ProjectHost.JsonAsync(await client.PostAsJsonAsync("/api/LibraryVariableSet", Set("Secret set", ("Token", "t0k", true))));

@@ -297,7 +297,7 @@ namespace prireNo.Controllers
           $"Variables for project {projectId}",
           new { BucketCreated = maskedNewValues });
 
-      return CreatedAtAction("GetAsync", new { projectId }, Masked(newVariableBucket.Json));
+      return CreatedAtAction("GetAsync", new { projectId }, JsonSerializer.Deserialize<Models.Variables.ProjectVariables>(newVariableBucket.Json));
     }
 
 
@@ -392,20 +392,7 @@ namespace prireNo.Controllers
           $"Variables for project {projectId}",
           isCreate ? (object)new { BucketCreated = maskedNewValues } : new { OldValues = maskedOldValues, NewValues = maskedNewValues });
 
-      return Ok(Masked(projectVariableBucket.Json));
-    }
-
-    /// <summary>
-    /// The stored variables as the client sees them: sensitive values nulled, as GET returns them.
-    /// </summary>
-    private static Models.Variables.ProjectVariables? Masked(string json)
-    {
-      var variables = JsonSerializer.Deserialize<Models.Variables.ProjectVariables>(json);
-      foreach (VariableValueModel value in variables?.Variables?.SelectMany(v => v.Values ?? new List<VariableValueModel>()) ?? Enumerable.Empty<VariableValueModel>())
-      {
-        if (value.IsSensitive) value.Value = null;
-      }
-      return variables;
+      return Ok(JsonSerializer.Deserialize<Models.Variables.ProjectVariables>(projectVariableBucket.Json));
     }
 
     /// <summary>

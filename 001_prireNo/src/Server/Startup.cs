@@ -12,13 +12,11 @@ using prireNo.Interfaces;
 using prireNo.Models;
 using prireNo.Models.Directory;
 using prireNo.Models.Oidc;
-using prireNo.Models.Settings;
 using prireNo.Services.AuditLog;
 using prireNo.Services.Authorization;
 using prireNo.Services.Deployment;
 using prireNo.Services.Deployment.Variables;
 using prireNo.Services.Directory;
-using prireNo.Services.Email;
 using prireNo.Services.Licensing;
 using prireNo.Services.MaintenanceMode;
 using Serilog;
@@ -135,7 +133,6 @@ public class Startup
 
         services.Configure<DirectorySettings>(Configuration.GetSection(DirectorySettings.SectionName));
         services.Configure<LocalAuthSettings>(Configuration.GetSection("LocalAuthSettings"));
-        services.Configure<SmtpSettings>(Configuration.GetSection("SmtpSettings"));
         services.Configure<OidcSettings>(Configuration.GetSection(OidcSettings.SectionName));
         services.AddScoped<IDirectoryAuthenticationService, DirectoryAuthenticationService>();
         System.DirectoryServices.AccountManagement.PrincipalContext.DirectoryFile ??= Configuration["DirectorySettings:DirectoryFile"];
@@ -157,7 +154,6 @@ public class Startup
         services.AddScoped<IMaintenanceModeService, MaintenanceModeService>();
         services.AddScoped<ILicenseService, LicenseService>();
         services.AddScoped<IReleaseVariableSnapshotBuilder, ReleaseVariableSnapshotBuilder>();
-        services.AddScoped<IEmailService, EmailService>();
         services.AddSingleton<ITemplateVariableService, TemplateVariableService>();
     }
 

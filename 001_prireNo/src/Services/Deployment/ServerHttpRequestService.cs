@@ -87,7 +87,7 @@ public class ServerHttpRequestService
             }
 
             var success = expected.Count > 0
-                ? expected.Any(x => code >= x.Min && code <= x.Max)
+                ? expected.Contains(code)
                 : !properties.ActionHttpFailOnNonSuccess || (code >= 200 && code <= 299);
             return new ExecuteHttpRequestResponse
             {
@@ -112,69 +112,11 @@ public class ServerHttpRequestService
         }
     }
 
-    private static List<(int Min, int Max)> ParseExpectedStatusCodes(string? text)
-    {
-        var result = new List<(int Min, int Max)>();
-        foreach (var token in (text ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
-        {
-            var parts = token.Split('-', StringSplitOptions.TrimEntries);
-            if (parts.Length == 2 && int.TryParse(parts[0], out var min) && int.TryParse(parts[1], out var max) && min <= max)
-            {
-                result.Add((min, max));
-            }
-            else if (token.Length == 3 && char.IsDigit(token[0]) && token[1..].Equals("xx", StringComparison.OrdinalIgnoreCase))
-            {
-                result.Add(((token[0] - '0') * 100, (token[0] - '0') * 100 + 99));
-            }
-            else if (int.TryParse(token, out var single))
-            {
-                result.Add((single, single));
-            }
-            else
-            {
-                throw new FormatException($"Invalid expected status code '{token}' (use codes, ranges like 200-299, or wildcards like 2xx).");
-            }
-        }
+    private static List<int> ParseExpectedStatusCodes(string? text) =>
+        (text ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(int.Parse).ToList();
 
-        return result;
-    }
-
-    private static List<(string Name, string Value)> ParseHeaders(string? json)
-    {
-        var result = new List<(string Name, string Value)>();
-        if (string.IsNullOrWhiteSpace(json))
-        {
-            return result;
-        }
-
-        using var document = JsonDocument.Parse(json);
-        if (document.RootElement.ValueKind == JsonValueKind.Object)
-        {
-            foreach (var property in document.RootElement.EnumerateObject())
-            {
-                result.Add((property.Name, ValueText(property.Value)));
-            }
-        }
-        else if (document.RootElement.ValueKind == JsonValueKind.Array)
-        {
-            foreach (var item in document.RootElement.EnumerateArray())
-            {
-                var fields = item.EnumerateObject().ToDictionary(x => x.Name, x => x.Value, StringComparer.OrdinalIgnoreCase);
-                if (fields.TryGetValue("name", out var name) && !string.IsNullOrWhiteSpace(name.GetString()))
-                {
-                    result.Add((name.GetString()!, fields.TryGetValue("value", out var value) ? ValueText(value) : ""));
-                }
-            }
-        }
-        else
-        {
-            throw new FormatException("HTTP headers must be a JSON object {name: value} or an array of {name, value}.");
-        }
-
-        return result;
-    }
-
-    private static string ValueText(JsonElement value) => value.ValueKind == JsonValueKind.String ? value.GetString() ?? "" : value.ValueKind == JsonValueKind.Null ? "" : value.GetRawText();
+    private static Dictionary<string, string> ParseHeaders(string? json) =>
+        string.IsNullOrWhiteSpace(json) ? new() : JsonSerializer.Deserialize<Dictionary<string, string>>(json)!;
 
     private static string Truncate(string text) => text.Length <= MaxBodyLength ? text : text[..MaxBodyLength];
 }

@@ -112,17 +112,10 @@ public class ServerPowerShellRunner
 
     private static string ResolveExecutable()
     {
+        // Process.Start searches PATH; PowerShell installed as a dotnet tool need not be on it.
         var name = OperatingSystem.IsWindows() ? "pwsh.exe" : "pwsh";
-        foreach (var directory in (Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator, StringSplitOptions.RemoveEmptyEntries))
-        {
-            var candidate = Path.Combine(directory, name);
-            if (File.Exists(candidate))
-            {
-                return candidate;
-            }
-        }
-
-        return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".dotnet", "tools", name);
+        var tool = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".dotnet", "tools", name);
+        return File.Exists(tool) ? tool : name;
     }
 
     private static string Truncate(string text) => text.Length <= MaxOutputLength ? text : text[..MaxOutputLength];

@@ -17,13 +17,13 @@ namespace prireNo.Controllers;
 [ApiController]
 public class LicenseController : ControllerBase
 {
-    private readonly ILogger<LicenseController> _logger;
+    private readonly ILogger<ReleaseController> _logger;
     private readonly IHttpContextAccessor _contextAccessor;
     private readonly pelvariaContext _context;
     private readonly prireNo.Services.Licensing.ILicenseService _licenseService;
     private prireNo.Services.Authorization.IPermissionService _permissionService;
 
-    public LicenseController(ILogger<LicenseController> logger, IHttpContextAccessor contextAccessor, pelvariaContext context, prireNo.Services.Licensing.ILicenseService licenseService, prireNo.Services.Authorization.IPermissionService permissionService)
+    public LicenseController(ILogger<ReleaseController> logger, IHttpContextAccessor contextAccessor, pelvariaContext context, prireNo.Services.Licensing.ILicenseService licenseService, prireNo.Services.Authorization.IPermissionService permissionService)
     {
         _permissionService = permissionService;
         _logger = logger;
