@@ -15,6 +15,7 @@ using System.Xml;
 using Grpc.Core;
 using Microsoft.Web.XmlTransform;
 using prireNo;
+using prireNo.Services.Deployment;
 
 namespace pelvaRia.Agent;
 
@@ -28,10 +29,14 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
     };
 
     private readonly AgentOptions options;
+    private readonly ServerPowerShellRunner powerShell;
+    private readonly ServerHttpRequestService http;
 
-    public AgentImpl(AgentOptions options)
+    public AgentImpl(AgentOptions options, ServerPowerShellRunner powerShell, ServerHttpRequestService http)
     {
         this.options = options;
+        this.powerShell = powerShell;
+        this.http = http;
     }
 
     private void Authorize(string thumbprint)

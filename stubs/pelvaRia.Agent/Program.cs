@@ -78,6 +78,10 @@ public static class Program
             listen.UseHttps(options.Certificate);
         }));
         builder.Services.AddSingleton(options);
+        builder.Services.AddSingleton<prireNo.Services.Deployment.ServerPowerShellRunner>();
+        builder.Services.AddSingleton<prireNo.Services.Deployment.ServerHttpRequestService>();
+        builder.Services.AddHttpClient("prireNoHttpStep")
+            .ConfigurePrimaryHttpMessageHandler(() => new SocketsHttpHandler { AllowAutoRedirect = false });
         builder.Services.AddGrpc(grpc =>
         {
             grpc.MaxReceiveMessageSize = 16 * 1024 * 1024;
