@@ -405,7 +405,8 @@ public sealed partial class AgentImpl : prireNo.Agent.AgentBase
             {
                 "Pfx" => X509CertificateLoader.LoadPkcs12(data, request.CertificatePassword,
                     X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet),
-                "Pem" => pem.Contains("PRIVATE KEY") ? X509Certificate2.CreateFromPem(pem, pem) : X509Certificate2.CreateFromPem(pem),
+                "Pem" => pem.Contains("ENCRYPTED PRIVATE KEY") ? X509Certificate2.CreateFromEncryptedPem(pem, pem, request.CertificatePassword)
+                    : pem.Contains("PRIVATE KEY") ? X509Certificate2.CreateFromPem(pem, pem) : X509Certificate2.CreateFromPem(pem),
                 _ => X509CertificateLoader.LoadCertificate(data),
             };
             using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);

@@ -82,4 +82,13 @@ public class AccessTokenTests(ClassHost<AccessTokenTests> fixture) : IClassFixtu
         Assert.Equal(401, await WithBearer(server.CreateClient(), "fdp_nope").GetAsync("/api/Users/whoami").Code());
         Assert.Equal(401, await WithBearer(server.CreateClient(), "not-a-pat").GetAsync("/api/Users/whoami").Code());
     }
+
+    [Fact]
+    public async Task ChangePasswordNeedsTheCurrentOne()
+    {
+        var client = await TokenClientAsync(server, await CreateUserAsync(admin, "dave"));
+
+        Assert.Equal("Unable to change password.", (await client.PostAsJsonAsync("/api/Auth/change-password", new { currentPassword = "nope", newPassword = "New-pass2" }).Json()).Text("title"));
+        Assert.Equal(200, await client.PostAsJsonAsync("/api/Auth/change-password", new { currentPassword = Password, newPassword = "New-pass2" }).Code());
+    }
 }

@@ -78,6 +78,14 @@ public class CertificateLibraryTests : IDisposable
         var encryption = new EncryptionService(Convert.FromBase64String(masterKey));
         var parts = payload.EncryptedCertificate.Split('|');
         Assert.Equal(pfx, Convert.FromBase64String(encryption.Decrypt(parts[0], parts[1])));
+
+        // a PEM whose private key is encrypted opens with the given password
+        using var rsa = RSA.Create(2048);
+        using var pemCertificate = new CertificateRequest("CN=pem.example.test", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1).CreateSelfSigned(DateTimeOffset.UtcNow, DateTimeOffset.UtcNow.AddDays(30));
+        var pem = pemCertificate.ExportCertificatePem() + "\n" + rsa.ExportEncryptedPkcs8PrivateKeyPem("Pem-pass1", new PbeParameters(PbeEncryptionAlgorithm.Aes256Cbc, HashAlgorithmName.SHA256, 1000));
+        var fromPem = await AddAsync(client, Form(("CertificateText", pem), ("Password", "Pem-pass1")));
+        var pemDetail = await client.GetFromJsonAsync<CertificateDetailDto>($"{Url}/{fromPem.Id}");
+        Assert.Equal(("Pem", true), (pemDetail!.Metadata!.DataFormat, pemDetail.Metadata.HasPrivateKey));
     }
 
     [Fact]

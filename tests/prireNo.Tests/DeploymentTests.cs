@@ -172,6 +172,9 @@ public class DeploymentTests : IDisposable
         Assert.Equal(3, pending.Length);
         var interventionOf = (int taskId) => pending.Single(p => p.GetProperty("taskId").GetInt32() == taskId).GetProperty("id").GetInt32();
         Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/api/ManualIntervention/task/{approved.TaskId}")).StatusCode);
+        var viewer = await UserClients.CreateUserClientAsync(server, "viewer", "ProjectViewer");
+        Assert.Equal(HttpStatusCode.Forbidden, (await viewer.PostAsJsonAsync($"/api/ManualIntervention/{interventionOf(approved.TaskId)}/approve", new { Notes = "" })).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await viewer.PostAsJsonAsync($"/api/ManualIntervention/{interventionOf(rejected.TaskId)}/reject", new { Notes = "" })).StatusCode);
 
         // J92, J93, J96
         Assert.Equal(HttpStatusCode.OK, (await client.PostAsJsonAsync($"/api/ManualIntervention/{interventionOf(approved.TaskId)}/approve", new { Notes = "fine" })).StatusCode);

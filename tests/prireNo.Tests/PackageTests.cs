@@ -109,13 +109,13 @@ public class PackageTests : IDisposable
     public async Task VersionsOrderNumericallyNotAsText()
     {
         var client = await server.CreateAdminClientAsync();
-        foreach (var version in new[] { "1.9.5", "1.10.0", "1.2.0", "0.20.1" })
+        foreach (var version in new[] { "1.9.5", "1.10.0", "1.2.0", "0.20.1", "1.2.0.2", "1.2.0.10" })
         {
             await UploadAsync(client, "Tests.Order", version);
         }
 
         var versions = await client.GetFromJsonAsync<Package[]>("/api/Package/versions?packageIdentification=Tests.Order");
-        Assert.Equal(new[] { "1.10.0", "1.9.5", "1.2.0", "0.20.1" }, versions!.Select(p => p.Version));
+        Assert.Equal(new[] { "1.10.0", "1.9.5", "1.2.0.10", "1.2.0.2", "1.2.0", "0.20.1" }, versions!.Select(p => p.Version));
         var page = await client.GetFromJsonAsync<JsonElement>("/api/Package?pageNumber=1&containsName=Tests.Order");
         Assert.Equal("1.10.0", page.GetProperty("data")[0].GetProperty("version").GetString());
         Assert.Equal(HttpStatusCode.BadRequest, (await client.GetAsync("/api/Package?pageNumber=0")).StatusCode);
@@ -139,6 +139,12 @@ public class PackageTests : IDisposable
         var replaced = await overwrite.Content.ReadFromJsonAsync<Package>();
         Assert.Equal((first.Id, rebuilt.Length, "Rebuilt with a longer description"), (replaced!.Id, replaced.SizeInBytes, replaced.Description));
         Assert.Equal(rebuilt, await client.GetByteArrayAsync($"/api/Package/download?id={first.Id}"));
+
+        // a valid package that cannot be stored is no format error
+        Directory.CreateDirectory(Path.Combine(Repository, "Tests.Rules.2.0.0.nupkg"));
+        var unstored = await client.PostAsync("/api/Package", Form(Nupkg("Tests.Rules", "2.0.0"), "x.nupkg"));
+        Directory.Delete(Path.Combine(Repository, "Tests.Rules.2.0.0.nupkg"));
+        Assert.Equal(HttpStatusCode.InternalServerError, unstored.StatusCode);
     }
 
     [Fact]

@@ -19,6 +19,23 @@ public class ProjectTests(ProjectsDatabase host) : IClassFixture<ProjectsDatabas
     }
 
     [Fact]
+    public async Task ProjectGroupsShowOnlyTheProjectsTheCallerMayView()
+    {
+        var client = await host.ClientAsync();
+        var seen = await host.AddProjectAsync("Seen");
+        var hidden = await host.AddProjectAsync("Hidden");
+        await client.PostAsJsonAsync("/api/ProjectGroup", new { name = "Refreshed" }); // a new group refreshes the cached list
+        var viewer = await UserClients.CreateUserClientAsync(host.Server, "groupviewer", "ProjectViewer", projectId: seen);
+
+        var groups = await viewer.GetStringAsync("/api/ProjectGroup");
+        Assert.Contains("\"Seen\"", groups);
+        Assert.DoesNotContain("\"Hidden\"", groups);
+        Assert.Contains("\"Hidden\"", await client.GetStringAsync("/api/ProjectGroup"));
+        var hiddenGroup = (await client.GetFromJsonAsync<Data.Models.Project>($"/api/Project/{hidden}"))!.ProjectGroupId;
+        Assert.Empty((await viewer.GetFromJsonAsync<Data.Models.ProjectGroup>($"/api/ProjectGroup/{hiddenGroup}"))!.Projects);
+    }
+
+    [Fact]
     public async Task CreateProjectGroup()
     {
         var client = await host.ClientAsync();

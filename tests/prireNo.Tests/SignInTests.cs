@@ -4,8 +4,11 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using prireNo.Data.Models;
 using pelvaRia.Oidc;
 using static prireNo.Tests.UserClients;
 using Task = System.Threading.Tasks.Task;
@@ -25,7 +28,10 @@ public sealed class SignInHost : IAsyncLifetime
     public async Task InitializeAsync()
     {
         var hash = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes("Dir-pass1")));
-        File.WriteAllText(DirectoryFile, $$"""{ "users": [ { "name": "jdoe", "passwordSha256": "{{hash}}", "displayName": "Jane Doe", "email": "jdoe@corp.example", "groups": ["Deployers"] } ] }""");
+        File.WriteAllText(DirectoryFile, $$"""
+            { "users": [ { "name": "jdoe", "passwordSha256": "{{hash}}", "displayName": "Jane Doe", "email": "jdoe@corp.example", "groups": ["Deployers"] },
+              { "name": "lee", "passwordSha256": "{{hash}}", "groups": [] }, { "name": "Kim Lee", "passwordSha256": "{{hash}}", "groups": [] } ] }
+            """);
         provider = OidcProvider.Build(["--urls", "http://127.0.0.1:0", "--ClientId", "pelvaria", "--ClientSecret", "s3cret", "--UserName", "sso.user", "--Email", "sso@corp.example", "--DisplayName", "Sso User"]);
         await provider.StartAsync();
         Host = server.WithWebHostBuilder(builder => builder.ConfigureAppConfiguration((_, configuration) => configuration.AddInMemoryCollection(new Dictionary<string, string?>
@@ -53,7 +59,7 @@ public sealed class SignInHost : IAsyncLifetime
     }
 }
 
-// The "auth" rate limit (10 a minute from one address) covers every login here: keep their number below it.
+// The "auth" rate limit (10 a minute from one address) covers every login here: keep their number within it.
 public class SignInTests(SignInHost fixture) : IClassFixture<SignInHost>
 {
     private readonly WebApplicationFactory<Program> host = fixture.Host;
@@ -76,15 +82,39 @@ public class SignInTests(SignInHost fixture) : IClassFixture<SignInHost>
         var client = host.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost"), AllowAutoRedirect = false });
         Assert.Equal("/?error=external-login-failed", (await client.GetAsync("/api/Auth/external-login-callback")).Headers.Location!.OriginalString);
 
-        var challenge = await client.GetAsync("/api/Auth/external-login?returnUrl=/projects");
-        using var browser = new HttpClient();
-        var form = await browser.GetStringAsync(challenge.Headers.Location);
-        string Field(string name) => WebUtility.HtmlDecode(Regex.Match(form, $"name=\"{name}\" value=\"([^\"]*)\"").Groups[1].Value);
-        var signIn = await client.PostAsync("/signin-oidc", new FormUrlEncodedContent(new Dictionary<string, string> { ["code"] = Field("code"), ["state"] = Field("state") }));
+        async Task<string> SignInThroughProviderAsync()
+        {
+            var challenge = await client.GetAsync("/api/Auth/external-login?returnUrl=/projects");
+            using var browser = new HttpClient();
+            var form = await browser.GetStringAsync(challenge.Headers.Location);
+            string Field(string name) => WebUtility.HtmlDecode(Regex.Match(form, $"name=\"{name}\" value=\"([^\"]*)\"").Groups[1].Value);
+            var signIn = await client.PostAsync("/signin-oidc", new FormUrlEncodedContent(new Dictionary<string, string> { ["code"] = Field("code"), ["state"] = Field("state") }));
+            return (await client.GetAsync(signIn.Headers.Location)).Headers.Location!.OriginalString;
+        }
 
-        Assert.Equal("/projects", (await client.GetAsync(signIn.Headers.Location)).Headers.Location!.OriginalString);
+        Assert.Equal("/projects", await SignInThroughProviderAsync());
         var me = await client.GetJsonAsync("/api/Users/whoami");
         Assert.Equal(("sso.user", "Sso User", "sso@corp.example", 2), (me.Text("username"), me.Text("displayName"), me.Text("email"), me.GetProperty("authenticationSource").GetInt32()));
+
+        // the provider's name is now a local account's: it does not sign into that account
+        await SetAuthenticationSourceAsync("sso.user", AuthenticationSource.Local);
+        await client.PostAsync("/api/Auth/logout", null);
+        Assert.Equal("/?error=external-login-failed", await SignInThroughProviderAsync());
+        Assert.False((await client.GetJsonAsync("/api/Auth/status")).GetProperty("authenticated").GetBoolean());
+    }
+
+    private async Task SetAuthenticationSourceAsync(string username, AuthenticationSource source)
+    {
+        using var scope = host.Services.CreateScope();
+        var users = scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>();
+        var user = await users.FindByNameAsync(username);
+        if (user == null)
+        {
+            Assert.True((await users.CreateAsync(new ApplicationUser { UserName = username, AuthenticationSource = source, Created = DateTime.UtcNow })).Succeeded);
+            return;
+        }
+        user.AuthenticationSource = source;
+        Assert.True((await users.UpdateAsync(user)).Succeeded);
     }
 
     [Fact]
@@ -121,15 +151,6 @@ public class SignInTests(SignInHost fixture) : IClassFixture<SignInHost>
     }
 
     [Fact]
-    public async Task ChangePasswordNeedsTheCurrentOne()
-    {
-        var client = await TokenClientAsync(host, await CreateUserAsync(admin, "dave"));
-
-        Assert.Equal("Unable to change password.", (await client.PostAsJsonAsync("/api/Auth/change-password", new { currentPassword = "nope", newPassword = "New-pass2" }).Json()).Text("title"));
-        Assert.Equal(200, await client.PostAsJsonAsync("/api/Auth/change-password", new { currentPassword = Password, newPassword = "New-pass2" }).Code());
-    }
-
-    [Fact]
     public async Task WhoAmIShowsTheCallersProfile()
     {
         Assert.Equal("Administrator", (await admin.GetJsonAsync("/api/Users/whoami")).Text("displayName"));
@@ -146,6 +167,11 @@ public class SignInTests(SignInHost fixture) : IClassFixture<SignInHost>
         var me = await client.GetJsonAsync("/api/Users/whoami");
         Assert.Equal(("jdoe", "Jane Doe", 1), (me.Text("username"), me.Text("displayName"), me.GetProperty("authenticationSource").GetInt32()));
         Assert.Equal("jdoe", (await admin.GetJsonAsync($"/api/Teams/{team}")).GetProperty("members").EnumerateArray().Single().Text("username"));
+
+        // a directory name that is another source's account, or that is no valid user name, signs in no one
+        await SetAuthenticationSourceAsync("lee", AuthenticationSource.Oidc);
+        Assert.Equal(401, await LoginAsync(host.CreateClient(), "lee", "Dir-pass1").Code());
+        Assert.Equal("Unable to create user.", (await LoginAsync(host.CreateClient(), "Kim Lee", "Dir-pass1").Json()).Text("title"));
 
         // an unreadable directory stands for an unreachable domain controller
         File.Move(fixture.DirectoryFile, fixture.DirectoryFile + ".off");

@@ -169,7 +169,7 @@ public class TargetTests : IClassFixture<TargetHost>
         var admin = await server.CreateAdminClientAsync();
         var own = await EnvironmentTests.CreateEnvironmentAsync(admin, "Scoped own");
         var other = await EnvironmentTests.CreateEnvironmentAsync(admin, "Scoped other");
-        await AddTargetAsync("scoped-own", $"{own}", "web");
+        var ownTarget = await AddTargetAsync("scoped-own", $"{own}", "web");
         var hidden = await AddTargetAsync("scoped-other", $"{other}", "web");
         var viewer = await UserClients.CreateUserClientAsync(server, "targetviewer", "EnvironmentViewer", own);
 
@@ -178,6 +178,12 @@ public class TargetTests : IClassFixture<TargetHost>
         Assert.Equal(HttpStatusCode.Forbidden, (await viewer.GetAsync($"/api/Target/Summary/Environment?environmentId={other}")).StatusCode);
         // a viewer manages no target
         Assert.Equal(HttpStatusCode.Forbidden, (await viewer.DeleteAsync($"/api/Target?id={hidden}")).StatusCode);
+        // a manager of one environment manages only that environment's targets
+        var manager = await UserClients.CreateUserClientAsync(server, "targetmanager", "EnvironmentManager", own);
+        Assert.Equal(HttpStatusCode.Forbidden, (await manager.PutAsJsonAsync($"/api/Target?id={hidden}", Dto("scoped-other", "AA", disabled: true, environmentId: other))).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await manager.PutAsJsonAsync($"/api/Target?id={ownTarget}", Dto("scoped-own", "AA", disabled: true, environmentId: other))).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await manager.DeleteAsync($"/api/Target?id={hidden}")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await manager.DeleteAsync($"/api/Target?id={ownTarget}")).StatusCode);
         var noRoles = await UserClients.CreateUserClientAsync(server, "targetnoroles", null);
         Assert.Equal(HttpStatusCode.Forbidden, (await noRoles.GetAsync("/api/Target?pageNumber=1")).StatusCode);
     }

@@ -43,15 +43,15 @@ public static class UserClients
         return await TokenClientAsync(server, admin!.Id);
     }
 
-    /// <summary>A client signed in as a new user whose team holds <paramref name="role"/> (on one environment if given).</summary>
-    public static async Task<HttpClient> CreateUserClientAsync(ServerHost server, string name, string? role, int? environmentId = null)
+    /// <summary>A client signed in as a new user whose team holds <paramref name="role"/> (on one environment or project if given).</summary>
+    public static async Task<HttpClient> CreateUserClientAsync(ServerHost server, string name, string? role, int? environmentId = null, int? projectId = null)
     {
         using var scope = server.Services.CreateScope();
         var user = new ApplicationUser { UserName = name, AuthenticationSource = AuthenticationSource.Local, Created = DateTime.UtcNow };
         Assert.True((await scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>().CreateAsync(user)).Succeeded);
         var team = new Team { Name = name, Created = DateTimeOffset.UtcNow };
         team.Members.Add(new TeamMember { UserId = user.Id, Added = DateTimeOffset.UtcNow });
-        if (role != null) team.RoleAssignments.Add(new TeamRoleAssignment { Role = role, EnvironmentId = environmentId });
+        if (role != null) team.RoleAssignments.Add(new TeamRoleAssignment { Role = role, EnvironmentId = environmentId, ProjectId = projectId });
         var context = scope.ServiceProvider.GetRequiredService<pelvariaContext>();
         context.Teams.Add(team);
         await context.SaveChangesAsync();

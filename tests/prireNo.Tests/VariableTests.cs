@@ -46,9 +46,10 @@ public class VariableTests(VariablesDatabase host) : IClassFixture<VariablesData
         var kept = await ProjectHost.JsonAsync(await client.PutAsJsonAsync($"/api/ProjectVariables/{id}", Variables(("Password", "", true))));
         var read = await GetAsync(client, $"/api/ProjectVariables/{id}");
         static JsonElement Value(JsonElement v) => v.GetProperty("variables")[0].GetProperty("values")[0].GetProperty("value");
-        Assert.All(new[] { created, kept }, v => Assert.NotEqual("p@ss", Value(v).GetString())); // answered as stored, encrypted
-        Assert.Equal(JsonValueKind.Null, Value(read).ValueKind);
+        Assert.All(new[] { created, kept, read }, v => Assert.Equal(JsonValueKind.Null, Value(v).ValueKind));
         Assert.Equal("p@ss", await StoredValueAsync("Project", id)); // an empty value keeps the stored one
+        await client.PutAsJsonAsync($"/api/ProjectVariables/{id}", kept); // an answer sent back as it came
+        Assert.Equal("p@ss", await StoredValueAsync("Project", id));
 
         var set = await ProjectHost.JsonAsync(await client.PostAsJsonAsync("/api/LibraryVariableSet", Set("Secret set", ("Token", "t0k", true))));
         var setId = set.GetProperty("id").GetInt32();

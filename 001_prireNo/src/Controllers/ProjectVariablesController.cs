@@ -297,7 +297,7 @@ namespace prireNo.Controllers
           $"Variables for project {projectId}",
           new { BucketCreated = maskedNewValues });
 
-      return CreatedAtAction("GetAsync", new { projectId }, JsonSerializer.Deserialize<Models.Variables.ProjectVariables>(newVariableBucket.Json));
+      return CreatedAtAction("GetAsync", new { projectId }, WithoutSensitiveValues(JsonSerializer.Deserialize<Models.Variables.ProjectVariables>(newVariableBucket.Json)!));
     }
 
 
@@ -392,7 +392,19 @@ namespace prireNo.Controllers
           $"Variables for project {projectId}",
           isCreate ? (object)new { BucketCreated = maskedNewValues } : new { OldValues = maskedOldValues, NewValues = maskedNewValues });
 
-      return Ok(JsonSerializer.Deserialize<Models.Variables.ProjectVariables>(projectVariableBucket.Json));
+      return Ok(WithoutSensitiveValues(JsonSerializer.Deserialize<Models.Variables.ProjectVariables>(projectVariableBucket.Json)!));
+    }
+
+    /// <summary>
+    /// Blanks sensitive values in an answer, as GET does: a client that sends the answer back keeps the stored values.
+    /// </summary>
+    private static Models.Variables.ProjectVariables WithoutSensitiveValues(Models.Variables.ProjectVariables variableRecord)
+    {
+      foreach (VariableValueModel variableValue in variableRecord.Variables.SelectMany(x => x.Values).Where(x => x.IsSensitive == true))
+      {
+        variableValue.Value = null;
+      }
+      return variableRecord;
     }
 
     /// <summary>

@@ -38,11 +38,12 @@ namespace prireNo.Controllers
 
         [HttpGet]
         [ProducesResponseType(200)]
-        public IEnumerable<ProjectGroup> GetAll()
+        public async Task<IEnumerable<ProjectGroup>> GetAll()
         {
+            var accessibleIds = await permissionService.GetAccessibleProjectIdsAsync(User.FindFirstValue(ClaimTypes.NameIdentifier)!);
             if (memoryCache.TryGetValue(ProjectGroupsCacheKey, out List<ProjectGroup> cached))
             {
-                return cached;
+                return WithAccessibleProjects(cached, accessibleIds);
             }
 
             var projectGroups = _context.ProjectGroups
@@ -52,8 +53,14 @@ namespace prireNo.Controllers
                 .ToList();
 
             memoryCache.Set(ProjectGroupsCacheKey, projectGroups, TimeSpan.FromSeconds(60));
-            return projectGroups;
+            return WithAccessibleProjects(projectGroups, accessibleIds);
         }
+
+        /// <summary>
+        /// Each group with only the projects the caller may view (null: all); the cached groups stay whole.
+        /// </summary>
+        private static IEnumerable<ProjectGroup> WithAccessibleProjects(List<ProjectGroup> projectGroups, HashSet<int>? accessibleIds) =>
+            accessibleIds == null ? projectGroups : projectGroups.Select(x => new ProjectGroup { Id = x.Id, Name = x.Name, Description = x.Description, Projects = x.Projects.Where(p => accessibleIds.Contains(p.Id)).ToList() }).ToList();
 
         [HttpGet("{id}")]
         [ProducesResponseType(200)]
@@ -67,7 +74,8 @@ namespace prireNo.Controllers
                 return NotFound();
             }
 
-            var projectsInGroup = _context.Projects.Where(x=>x.ProjectGroupId == id).ToList();
+            var accessibleIds = await permissionService.GetAccessibleProjectIdsAsync(User.FindFirstValue(ClaimTypes.NameIdentifier)!);
+            var projectsInGroup = _context.Projects.Where(x=>x.ProjectGroupId == id && (accessibleIds == null || accessibleIds.Contains(x.Id))).ToList();
             projectGroup.Projects = projectsInGroup;
 
             return projectGroup;

@@ -36,12 +36,16 @@ namespace prireNo.Controllers
             _pageSize = 30;
         }
 
-        private async Task<bool> RequireEnvironmentManager()
+        /// <summary>
+        /// Requires the EnvironmentManager role on any environment, and on each environment id in the given "|"-separated lists.
+        /// </summary>
+        private async Task<bool> RequireEnvironmentManager(params string?[] environments)
         {
             var userId = User.FindFirstValue(ClaimTypes.NameIdentifier);
             if (userId == null) return false;
             var permissions = await _permissionService.GetPermissionsAsync(userId);
-            return permissions.IsSystemAdministrator || permissions.IsSystemManager || permissions.HasAnyEnvironmentRole("EnvironmentManager");
+            return permissions.IsSystemAdministrator || permissions.IsSystemManager || permissions.HasAnyEnvironmentRole("EnvironmentManager")
+                && environments.SelectMany(x => (x ?? "").Split('|', StringSplitOptions.RemoveEmptyEntries)).All(x => int.TryParse(x, out var id) && permissions.HasEnvironmentRole("EnvironmentManager", id));
         }
 
         [HttpGet]
@@ -367,7 +371,7 @@ namespace prireNo.Controllers
         [ProducesResponseType(400)]
         public async Task<IActionResult> Post([FromBody] TargetDto target)
         {
-            if (!await RequireEnvironmentManager()) return Forbid();
+            if (!await RequireEnvironmentManager(string.Join("|", target.Environments?.Select(x => x.Id) ?? []))) return Forbid();
 
             var license = await _licenseService.GetValidatedLicenseAsync();
             if (!license.IsCompliant)
@@ -459,6 +463,7 @@ namespace prireNo.Controllers
             var existingTarget = await _context.Targets.FindAsync(id);
             if (existingTarget == null) return BadRequest();
             if (existingTarget.Name == null) return BadRequest();
+            if (!await RequireEnvironmentManager(existingTarget.Environments, string.Join("|", updatedModel.Environments?.Select(x => x.Id) ?? []))) return Forbid();
 
             var oldSnapshot = TargetAuditSnapshot(existingTarget);
             bool isBeingEnabled = existingTarget.Disabled && !updatedModel.Disabled;
@@ -539,6 +544,7 @@ namespace prireNo.Controllers
 
             var targetToDelete = await _context.Targets.FindAsync(id);
             if (targetToDelete == null) return BadRequest();
+            if (!await RequireEnvironmentManager(targetToDelete.Environments)) return Forbid();
             var oldSnapshot = targetToDelete != null ? TargetAuditSnapshot(targetToDelete) : null;
             _context.Remove(targetToDelete!);
             await _context.SaveChangesAsync();

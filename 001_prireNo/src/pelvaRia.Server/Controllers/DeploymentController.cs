@@ -114,7 +114,7 @@ namespace prireNo.Controllers
             }
 
             var targetRelease = await _context.Releases.FindAsync(deploymentModel.ReleaseId);
-            if (targetRelease == null)
+            if (targetRelease == null || targetRelease.ProjectId != targetProject.Id)
             {
                 return BadRequest(new ProblemDetails
                 {

@@ -611,18 +611,20 @@ public class CertificateLibraryController : ControllerBase
 	{
 		return format switch
 		{
-			"Pem" => LoadFromPem(data),
+			"Pem" => LoadFromPem(data, password),
 			"Pfx" => X509CertificateLoader.LoadPkcs12(data, password, X509KeyStorageFlags.Exportable),
 			_ => X509CertificateLoader.LoadCertificate(data)
 		};
 	}
 
-	internal static X509Certificate2 LoadFromPem(byte[] data)
+	internal static X509Certificate2 LoadFromPem(byte[] data, string? password)
 	{
 		var text = Encoding.UTF8.GetString(data);
 		var hasPrivateKey = text.Contains("PRIVATE KEY-----", StringComparison.Ordinal);
 		return hasPrivateKey
-			? X509Certificate2.CreateFromPem(text.AsSpan(), text.AsSpan())
+			? text.Contains("ENCRYPTED PRIVATE KEY-----", StringComparison.Ordinal)
+				? X509Certificate2.CreateFromEncryptedPem(text.AsSpan(), text.AsSpan(), password.AsSpan())
+				: X509Certificate2.CreateFromPem(text.AsSpan(), text.AsSpan())
 			: X509Certificate2.CreateFromPem(text.AsSpan());
 	}
 

@@ -100,7 +100,8 @@ public class ManualInterventionController : ControllerBase
         if (intervention == null) return NotFound();
 
         var userId = User.FindFirstValue(System.Security.Claims.ClaimTypes.NameIdentifier);
-        if (userId == null || !await _permissionService.CanViewProjectAsync(userId, intervention.ProjectId))
+        var environmentId = (await _context.Tasks.FindAsync(intervention.TaskId))?.EnvironmentId ?? 0;
+        if (userId == null || !await _permissionService.CanDeployAsync(userId, intervention.ProjectId, environmentId))
             return Forbid();
 
         if (intervention.State != "Pending")
@@ -172,7 +173,8 @@ public class ManualInterventionController : ControllerBase
         if (intervention == null) return NotFound();
 
         var userId = User.FindFirstValue(System.Security.Claims.ClaimTypes.NameIdentifier);
-        if (userId == null || !await _permissionService.CanViewProjectAsync(userId, intervention.ProjectId))
+        var environmentId = (await _context.Tasks.FindAsync(intervention.TaskId))?.EnvironmentId ?? 0;
+        if (userId == null || !await _permissionService.CanDeployAsync(userId, intervention.ProjectId, environmentId))
             return Forbid();
 
         if (intervention.State != "Pending")

@@ -299,6 +299,15 @@ namespace prireNo.Controllers
                         }
                         var sha256Hash = sb.ToString();
                         var path = Path.Combine(System.AppContext.BaseDirectory, "Repository", uploadedPackageId + "." + uploadedPackageVersion + Path.GetExtension(packageModel.PackageFile.FileName));
+                        if (Path.GetDirectoryName(Path.GetFullPath(path)) != Path.Combine(System.AppContext.BaseDirectory, "Repository"))
+                        {
+                            return BadRequest(new ProblemDetails
+                            {
+                                Status = 400,
+                                Title = "Unable to upload a package.",
+                                Detail = $"The package identification is not a valid file name."
+                            });
+                        }
                         
                         memoryStream.Position = 0;
                         using (var fileStream = System.IO.File.Create(path))
@@ -336,7 +345,8 @@ namespace prireNo.Controllers
                     }
                 }
             }
-            catch (Exception)
+            // Storing errors (file system, database) are no format errors: the exception filter logs them
+            catch (Exception ex) when (ex is not IOException and not UnauthorizedAccessException and not DbUpdateException)
             {
                 return BadRequest(new ProblemDetails
                 {

@@ -339,7 +339,7 @@ public class PermissionService : IPermissionService
 	/// </summary>
 	public async Task<bool> CanEditLibraryVariableSetsAsync(string userId)
 	{
-		bool hasPermission = await HasPermissionAsync(userId, $"{Permissions.LibraryVariableSetSection}");
+		bool hasPermission = await HasPermissionAsync(userId, $"{Permissions.LibraryVariableSetSection}{Permissions.PREFIX_EDIT}");
 
 		if (!hasPermission)
 		{

@@ -11,7 +11,7 @@ public class PackageConfiguration : IEntityTypeConfiguration<Package>
         const string major = "RIGHT('00000' + LEFT([Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0') - 1), 5)";
         const string minor = "RIGHT('00000' + SUBSTRING([Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0') + 1, CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0') + 1) - CHARINDEX('.', [Version] + '.0.0.0') - 1), 5)";
         const string patch = "RIGHT('00000' + SUBSTRING([Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0') + 1) + 1, CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0') + 1) + 1) - CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0') + 1) - 1), 5)";
-        const string build = "RIGHT('00000' + SUBSTRING([Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0') + 1) + 1) + 1, 10), 5)";
+        const string build = "RIGHT('00000' + SUBSTRING([Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0') + 1) + 1) + 1, CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0') + 1) + 1) + 1) - CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0', CHARINDEX('.', [Version] + '.0.0.0') + 1) + 1) - 1), 5)";
 
         var versionSortKeyExpression = $"{major} + '.' + {minor} + '.' + {patch} + '.' + {build}";
 

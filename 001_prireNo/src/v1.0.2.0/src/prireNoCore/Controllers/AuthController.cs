@@ -137,6 +137,16 @@ public class AuthController : ControllerBase
         // Create or update the directory user in Identity DB using the canonical SAM account name
         var samAccountName = directoryResult.SamAccountName ?? request.Username;
         var appUser = await _userManager.FindByNameAsync(samAccountName);
+        if (appUser != null && appUser.AuthenticationSource != AuthenticationSource.Directory)
+        {
+            // Another source's account of the same name: directory credentials do not sign into it
+            await _auditLog.LogAsync("LoginFailed", "User", appUser.Id, appUser.UserName, new { Provider = "Directory" });
+            return Unauthorized(new ProblemDetails
+            {
+                Status = StatusCodes.Status401Unauthorized,
+                Title = "Invalid username or password."
+            });
+        }
         if (appUser == null)
         {
             appUser = new ApplicationUser
@@ -148,7 +158,16 @@ public class AuthController : ControllerBase
                 Created = DateTime.UtcNow,
                 LastLogin = DateTime.UtcNow
             };
-            await _userManager.CreateAsync(appUser);
+            var createResult = await _userManager.CreateAsync(appUser);
+            if (!createResult.Succeeded)
+            {
+                return BadRequest(new ProblemDetails
+                {
+                    Status = StatusCodes.Status400BadRequest,
+                    Title = "Unable to create user.",
+                    Detail = String.Join(" ", createResult.Errors.Select(e => e.Description))
+                });
+            }
         }
         else
         {
@@ -277,6 +296,12 @@ public class AuthController : ControllerBase
         if (appUser == null && !string.IsNullOrEmpty(email))
         {
             appUser = await _userManager.FindByEmailAsync(email);
+        }
+
+        // Only an account of the external provider is signed into by it
+        if (appUser != null && appUser.AuthenticationSource != AuthenticationSource.Oidc)
+        {
+            return Redirect("/?error=external-login-failed");
         }
 
         if (appUser == null)
