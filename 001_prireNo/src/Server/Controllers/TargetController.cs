@@ -371,7 +371,7 @@ namespace prireNo.Controllers
         [ProducesResponseType(400)]
         public async Task<IActionResult> Post([FromBody] TargetDto target)
         {
-            if (!await RequireEnvironmentManager(string.Join("|", target.Environments?.Select(x => x.Id) ?? []))) return Forbid();
+            if (!await RequireEnvironmentManager()) return Forbid();
 
             var license = await _licenseService.GetValidatedLicenseAsync();
             if (!license.IsCompliant)
@@ -463,7 +463,7 @@ namespace prireNo.Controllers
             var existingTarget = await _context.Targets.FindAsync(id);
             if (existingTarget == null) return BadRequest();
             if (existingTarget.Name == null) return BadRequest();
-            if (!await RequireEnvironmentManager(existingTarget.Environments, string.Join("|", updatedModel.Environments?.Select(x => x.Id) ?? []))) return Forbid();
+            if (!await RequireEnvironmentManager(existingTarget.Environments, string.Join("|", updatedModel.Environments.Select(x => x.Id)))) return Forbid();
 
             var oldSnapshot = TargetAuditSnapshot(existingTarget);
             bool isBeingEnabled = existingTarget.Disabled && !updatedModel.Disabled;
