@@ -1,6 +1,6 @@
 // Stand-in for the remote pelvaRia agent (the real one runs on Windows deployment targets). It is used on this Linux
 // machine so that the server's deployment and health-check code has a gRPC agent to talk to. IIS is not rebuilt.
-// This file: script steps and HTTP request steps, run by the server's own runners (linked from 001_prireNo).
+// This file: script steps and HTTP request steps, run by the server's own runners (linked from src/prireNo).
 using Grpc.Core;
 using prireNo;
 using prireNo.Models.Process;

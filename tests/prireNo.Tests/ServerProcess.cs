@@ -14,7 +14,7 @@ public sealed class ServerProcess : IDisposable
     {
         Database = new TestDatabase(databaseName);
         Folder = Directory.CreateTempSubdirectory("pelvaria-server-").FullName;
-        var output = Path.Combine(RepositoryRoot, "001_prireNo", "bin", Configuration, "net10.0");
+        var output = Path.Combine(RepositoryRoot, "src", "prireNo", "bin", Configuration, "net10.0");
         foreach (var file in Directory.GetFiles(output, "*", SearchOption.AllDirectories))
         {
             var target = Path.Combine(Folder, Path.GetRelativePath(output, file));
@@ -22,7 +22,7 @@ public sealed class ServerProcess : IDisposable
             File.Copy(file, target);
         }
         // the shipped settings, as a first start finds them
-        File.Copy(Path.Combine(RepositoryRoot, "001_prireNo", "appsettings.json"), SettingsPath, true);
+        File.Copy(Path.Combine(RepositoryRoot, "src", "prireNo", "appsettings.json"), SettingsPath, true);
         var settings = Settings;
         settings["ConnectionStrings"]!["pelvaRia"] = Database.ConnectionString;
         File.WriteAllText(SettingsPath, settings.ToJsonString());
