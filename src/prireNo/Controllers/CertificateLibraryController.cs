@@ -55,13 +55,12 @@ public class CertificateLibraryController : ControllerBase
 	private async Task<bool> RequireManagerAccess()
 	{
 		var userId = User.FindFirstValue(ClaimTypes.NameIdentifier);
-		var isAdmin = userId != null;
-		if (isAdmin)
+		var hasAccess = userId != null;
+		if (hasAccess)
 		{
-			var isAdminResult = await _permissionService.IsSystemAdministratorOrManagerAsync(userId);
-			isAdmin = isAdminResult;
+			hasAccess = await _permissionService.IsSystemAdministratorOrManagerAsync(userId);
 		}
-		return isAdmin;
+		return hasAccess;
 	}
 
 	private async Task<bool> RequireAnyProjectAccess()
@@ -233,7 +232,7 @@ public class CertificateLibraryController : ControllerBase
 
 		var payload = JsonSerializer.Deserialize<CertificatePayload>(cert.Json);
 
-		var result = new CertificateDetailDto
+		return new CertificateDetailDto
 		{
 			Id = cert.Id,
 			Name = cert.Name,
@@ -246,8 +245,6 @@ public class CertificateLibraryController : ControllerBase
 			Description = payload?.Description,
 			Metadata = payload?.Metadata
 		};
-
-		return result;
 	}
 
 	[HttpPost]

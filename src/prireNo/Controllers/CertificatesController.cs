@@ -19,15 +19,13 @@ public class CertificatesController : ControllerBase
         
         if (result is not null)
         {
-            var cert = new Certificate
+            return new Certificate
             {
                 Name = result.SubjectName.Name!,
                 SignatureAlgorithm = result.SignatureAlgorithm.FriendlyName!,
                 Thumbprint = result.Thumbprint,
                 ExpirationDate = result.NotAfter
             };
-            
-            return cert;
         }
         
         return NotFound();

@@ -16,12 +16,12 @@ public class DashboardController : ControllerBase
 {
     private IMemoryCache _cache;
     private IPermissionService _permissionService;
-    private readonly ILogger<DeploymentController> _logger;
+    private readonly ILogger<DashboardController> _logger;
     private readonly IHttpContextAccessor _contextAccessor;
     private readonly pelvariaContext _context;
 
     public DashboardController(
-        ILogger<DeploymentController> logger,
+        ILogger<DashboardController> logger,
         IHttpContextAccessor contextAccessor,
         pelvariaContext context,
         IMemoryCache cache,

@@ -13,11 +13,11 @@ namespace prireNo.Controllers
 	public class DeploymentHistoryController : ControllerBase
 	{
 		private IPermissionService _permissionService;
-		private readonly ILogger<DeploymentController> _logger;
+		private readonly ILogger<DeploymentHistoryController> _logger;
 		private readonly IHttpContextAccessor _contextAccessor;
 		private readonly pelvariaContext _context;
 
-		public DeploymentHistoryController(ILogger<DeploymentController> logger, IHttpContextAccessor contextAccessor, pelvariaContext context, IPermissionService permissionService)
+		public DeploymentHistoryController(ILogger<DeploymentHistoryController> logger, IHttpContextAccessor contextAccessor, pelvariaContext context, IPermissionService permissionService)
 		{
 			this._permissionService = permissionService;
 			this._logger = logger;
@@ -36,11 +36,11 @@ namespace prireNo.Controllers
 				return Forbid();
 
 			// Get all deployments for the specified project, ordered by creation date
-			List<DeploymentHistory> deployments = _context.DeploymentHistories
+			List<DeploymentHistory> histories = _context.DeploymentHistories
 				.Where(x => x.ProjectId == projectId)
 				.OrderByDescending(x => x.CreatedOn)
 				.ToList();
-			return Ok(deployments);
+			return Ok(histories);
 		}
 
 
@@ -72,8 +72,7 @@ namespace prireNo.Controllers
 				.AsNoTracking();
 
 
-			List<DeploymentHistory> histories = await deploymentHistories.ToListAsync();
-			return histories;
+			return await deploymentHistories.ToListAsync();
 		}
 
 

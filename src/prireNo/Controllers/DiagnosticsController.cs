@@ -168,9 +168,7 @@ namespace prireNo.Controllers
         return NotFound(new ProblemDetails { Status = 404, Title = "Log file not found." });
 
       lines = Math.Clamp(lines, 1, 5000);
-      var content = ReadTail(filePath, lines);
-
-      return Ok(content);
+      return Ok(ReadTail(filePath, lines));
     }
 
     /// <summary>

@@ -80,8 +80,7 @@ public class LibraryVariableSetController : ControllerBase
 			int count = 0;
 			if (variableInfo != null)
 			{
-				ProjectVariables? varsJson = SafeDeserialize(variableInfo.Json);
-				count = varsJson?.Variables?.Count ?? 0;
+				count = SafeDeserialize(variableInfo.Json)?.Variables?.Count ?? 0;
 			}
 
 			return new LibraryVariableSetSummaryDto
@@ -124,11 +123,11 @@ public class LibraryVariableSetController : ControllerBase
 			: new List<VariableModel>();
 
 		// Mask sensitive values before returning
-		foreach (VariableModel var in variables)
+		foreach (VariableModel variableModel in variables)
 		{
-			if (var.Values != null)
+			if (variableModel.Values != null)
 			{
-				foreach (VariableValueModel val in var.Values.Where(x => x.IsSensitive))
+				foreach (VariableValueModel val in variableModel.Values.Where(x => x.IsSensitive))
 				{
 					val.Value = null;
 				}
@@ -175,7 +174,7 @@ public class LibraryVariableSetController : ControllerBase
 			query = query.Where(l => accessibleProjects.Contains(l.ProjectId));
 		}
 
-		List<LibraryVariableSetUsageDto> usages = await query
+		return await query
 			.OrderBy(l => l.SortOrder)
 			.Select(l => new LibraryVariableSetUsageDto
 			{
@@ -184,8 +183,6 @@ public class LibraryVariableSetController : ControllerBase
 				SortOrder = l.SortOrder
 			})
 			.ToListAsync();
-
-		return usages;
 	}
 
 	[HttpPost]
@@ -263,11 +260,11 @@ public class LibraryVariableSetController : ControllerBase
 			new { NewValues = new { set.Name, set.Description, Variables = MaskSensitiveValues(variables) } });
 
 		// Mask sensitive values in the response
-		foreach (VariableModel var in variables)
+		foreach (VariableModel variableModel in variables)
 		{
-			if (var.Values != null)
+			if (variableModel.Values != null)
 			{
-				foreach (VariableValueModel val in var.Values.Where(x => x.IsSensitive))
+				foreach (VariableValueModel val in variableModel.Values.Where(x => x.IsSensitive))
 				{
 					val.Value = null;
 				}
@@ -382,11 +379,11 @@ public class LibraryVariableSetController : ControllerBase
 			});
 
 		// Mask sensitive values in response
-		foreach (VariableModel var in incomingVariables)
+		foreach (VariableModel variableModel in incomingVariables)
 		{
-			if (var.Values != null)
+			if (variableModel.Values != null)
 			{
-				foreach (VariableValueModel val in var.Values.Where(x => x.IsSensitive))
+				foreach (VariableValueModel val in variableModel.Values.Where(x => x.IsSensitive))
 				{
 					val.Value = null;
 				}

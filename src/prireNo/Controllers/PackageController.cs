@@ -110,8 +110,7 @@ namespace prireNo.Controllers
                 .Take(_pageSize)
                 .ToListAsync();
 
-            var response = new PagedResponseOffset<Package>(result, pageNumber, _pageSize, resultCount);
-            return response;
+            return new PagedResponseOffset<Package>(result, pageNumber, _pageSize, resultCount);
         }
 
         /// <Summary> Return all available package identifications (distinct property) - ignoring versions. </Summary>
@@ -216,11 +215,10 @@ namespace prireNo.Controllers
                 return NotFound();
             }
 
-            var packages = await _context.Packages
+            return await _context.Packages
                 .Where(x => x.PackageIdentification == packageIdentification)
                 .OrderByDescending(x => x.VersionSortKey)
                 .ToListAsync();
-            return packages;
         }
 
         /// <summary>

@@ -41,12 +41,12 @@ namespace prireNo.Controllers
         /// <returns>True if the current user is a system administrator or a manager, false otherwise.</returns>
         private async Task<bool> RequireManagerAccess()
         {
-            var str_userGuid = User.FindFirstValue(System.Security.Claims.ClaimTypes.NameIdentifier);
-            bool __isSysAdmin = str_userGuid is not null;
+            var userId = User.FindFirstValue(System.Security.Claims.ClaimTypes.NameIdentifier);
+            bool hasAccess = userId is not null;
 
-            if (__isSysAdmin) __isSysAdmin = await _permissionService.IsSystemAdministratorOrManagerAsync(str_userGuid!);
+            if (hasAccess) hasAccess = await _permissionService.IsSystemAdministratorOrManagerAsync(userId!);
 
-            return __isSysAdmin;
+            return hasAccess;
         }
 
         /// <summary>

@@ -175,14 +175,14 @@ public class ProjectController : ControllerBase
             await _context.SaveChangesAsync();
             
 
-            Process p = new()
+            Process process = new()
             {
                 Created = DateTimeOffset.UtcNow,
                 CreatedBy = User.Identity.Name,
                 ProjectId = newproject.Id,
                 Json = "{\"Steps\": []}",
             };
-            await _context.Processes.AddAsync(p);
+            await _context.Processes.AddAsync(process);
             await _context.SaveChangesAsync();
 
             await _auditLog.LogAsync("Created", "Project", newproject.Id.ToString(), newproject.Name);
@@ -313,8 +313,7 @@ public class ProjectController : ControllerBase
                     return ValidationProblem(ModelState);
                 }
 
-                bool isSaved = false;
-                isSaved = await Task.FromResult(MediaUploadService.ProcessNonVideoUploadRequest(memoryStream, extension, folder, mediaId)).Result;
+                bool isSaved = await MediaUploadService.ProcessNonVideoUploadRequest(memoryStream, extension, folder, mediaId);
 
                 if (!isSaved)
                 {

@@ -75,8 +75,7 @@ namespace prireNo.Controllers
             }
 
             var accessibleIds = await permissionService.GetAccessibleProjectIdsAsync(User.FindFirstValue(ClaimTypes.NameIdentifier)!);
-            var projectsInGroup = _context.Projects.Where(x=>x.ProjectGroupId == id && (accessibleIds == null || accessibleIds.Contains(x.Id))).ToList();
-            projectGroup.Projects = projectsInGroup;
+            projectGroup.Projects = _context.Projects.Where(x=>x.ProjectGroupId == id && (accessibleIds == null || accessibleIds.Contains(x.Id))).ToList();
 
             return projectGroup;
         }

@@ -40,7 +40,7 @@ namespace prireNo.Controllers
             if (userId == null || !await permissionService.CanViewProjectAsync(userId, projectId))
                 return Forbid();
 
-            var result = await _context.ProjectLibraryVariableSetLinks
+            return await _context.ProjectLibraryVariableSetLinks
                 .AsNoTracking()
                 .Where(l => l.ProjectId == projectId)
                 .OrderBy(l => l.SortOrder)
@@ -52,8 +52,6 @@ namespace prireNo.Controllers
                     SortOrder = l.SortOrder
                 })
                 .ToListAsync();
-
-            return result;
         }
 
         [HttpPut]
@@ -77,19 +75,19 @@ namespace prireNo.Controllers
             {
                 var setIds = deduped.Select(l => l.LibraryVariableSetId).ToList();
 
-                var existingSets = await _context.LibraryVariableSets
+                var existingSetIds = await _context.LibraryVariableSets
                     .Where(s => setIds.Contains(s.Id))
                     .Select(s => s.Id)
                     .ToListAsync();
 
-                var missingSets = setIds.Except(existingSets).ToList();
-                if (missingSets.Count > 0)
+                var missingSetIds = setIds.Except(existingSetIds).ToList();
+                if (missingSetIds.Count > 0)
                 {
                     return BadRequest(new ProblemDetails
                     {
                         Status = StatusCodes.Status400BadRequest,
                         Title = "Unable to update linked variable sets.",
-                        Detail = $"Library variable set(s) not found: {string.Join(", ", missingSets)}."
+                        Detail = $"Library variable set(s) not found: {string.Join(", ", missingSetIds)}."
                     });
                 }
             }
@@ -101,7 +99,6 @@ namespace prireNo.Controllers
             var oldSnapshot = existingLinks
                 .OrderBy(l => l.SortOrder)
                 .Select(l => new { l.LibraryVariableSetId, l.SortOrder })
-                .Cast<object>()
                 .ToList();
 
             var incomingIds = deduped.Select(l => l.LibraryVariableSetId).ToHashSet();
@@ -137,7 +134,6 @@ namespace prireNo.Controllers
             var newSnapshot = deduped
                 .OrderBy(l => l.SortOrder)
                 .Select(l => new { l.LibraryVariableSetId, l.SortOrder })
-                .Cast<object>()
                 .ToList();
 
             await _auditLog.LogAsync("Updated", "ProjectLibraryVariableSetLink", projectId.ToString(), $"Linked sets for project {projectId}", new { Old = oldSnapshot, New = newSnapshot });

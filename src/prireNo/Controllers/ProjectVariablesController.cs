@@ -51,11 +51,10 @@ namespace prireNo.Controllers
     [ProducesResponseType(StatusCodes.Status403Forbidden)]
     public async Task<ActionResult<List<EffectiveVariableNameDto>>> GetEffectiveNamesAsync(int projectId)
     {
-      // JWT object
-      var authString = User.FindFirstValue(System.Security.Claims.ClaimTypes.NameIdentifier);
+      var userId = User.FindFirstValue(System.Security.Claims.ClaimTypes.NameIdentifier);
 
       // Requires the ability to view the target project.
-      if (authString == null || !await _permissionService.CanViewProjectAsync(authString, projectId)) {
+      if (userId == null || !await _permissionService.CanViewProjectAsync(userId, projectId)) {
           return Forbid();
       }
 
@@ -159,11 +158,10 @@ namespace prireNo.Controllers
     [ActionName("GetAsync")]
     public async Task<ActionResult<Models.Variables.ProjectVariables>> GetAsync(int projectId)
     {
-      // JWT object
-      var authString = User.FindFirstValue(System.Security.Claims.ClaimTypes.NameIdentifier);
+      var userId = User.FindFirstValue(System.Security.Claims.ClaimTypes.NameIdentifier);
 
       // Requires the ability to view the target project.
-      if (authString == null || !await _permissionService.CanViewProjectAsync(authString, projectId)) {
+      if (userId == null || !await _permissionService.CanViewProjectAsync(userId, projectId)) {
           return Forbid();
       }
 
@@ -217,11 +215,10 @@ namespace prireNo.Controllers
     [ProducesResponseType(StatusCodes.Status400BadRequest)]
     public async Task<IActionResult> Post(int projectId, [FromBody] Models.Variables.ProjectVariables variablesRequest)
     {
-      // JWT object
-      var authString = User.FindFirstValue(System.Security.Claims.ClaimTypes.NameIdentifier);
+      var userId = User.FindFirstValue(System.Security.Claims.ClaimTypes.NameIdentifier);
 
       // Requires the ability to edit the target project's variables.
-      if (authString == null || !await _permissionService.CanEditProjectAsync(authString, projectId)) {
+      if (userId == null || !await _permissionService.CanEditProjectAsync(userId, projectId)) {
           return Forbid();
       }
 
@@ -268,11 +265,9 @@ namespace prireNo.Controllers
 
             // Use a different IV per variable for security.
             string iv = encryptionService.GenerateIV();
-            string encryptedPassword = encryptionService.Encrypt(variableValue.Value, iv);
+            string encryptedValue = encryptionService.Encrypt(variableValue.Value, iv);
 
-            string encryptedPasswordWithIV = encryptedPassword + "|" + iv;
-
-            variableValue.Value = encryptedPasswordWithIV;
+            variableValue.Value = encryptedValue + "|" + iv;
           }
 
           // If the variable value is null, no encryption; it's simply empty.
@@ -308,11 +303,10 @@ namespace prireNo.Controllers
     public async Task<IActionResult> Put(int projectId,
       [FromBody] Models.Variables.ProjectVariables variablesRequest)
     {
-      // JWT object
-      var authString = User.FindFirstValue(System.Security.Claims.ClaimTypes.NameIdentifier);
+      var userId = User.FindFirstValue(System.Security.Claims.ClaimTypes.NameIdentifier);
 
       // Requires the ability to edit the target project's variables.
-      if (authString == null || !await _permissionService.CanEditProjectAsync(authString, projectId)) {
+      if (userId == null || !await _permissionService.CanEditProjectAsync(userId, projectId)) {
           return Forbid();
       }
 

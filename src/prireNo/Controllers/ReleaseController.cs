@@ -69,8 +69,7 @@ namespace prireNo.Controllers
             var allResults = _context.Releases.AsNoTracking().Where(x => x.Version.Contains(containsVersion) && x.ProjectId == projectId).AsEnumerable().ToList();
             var resultCount = allResults.Count();
             var paginatedResults = allResults.OrderByDescending(t => SortKey(t.Version)).Skip((pageNumber - 1) * _pageSize).Take(_pageSize).ToList();
-            var result = new PagedResponseOffset<Release>(paginatedResults, pageNumber, _pageSize, resultCount);
-            return result;
+            return new PagedResponseOffset<Release>(paginatedResults, pageNumber, _pageSize, resultCount);
         }
 
         [HttpGet("LatestUndeployedReleases/{projectId}")]
@@ -271,8 +270,7 @@ namespace prireNo.Controllers
             var resultCount = await query.CountAsync();
             
             var result = await query.OrderByDescending(x => x.CreatedOn).Skip((pageNumber - 1) * _pageSize).Take(_pageSize).AsNoTracking().ToListAsync();
-            var pagedResult = new PagedResponseOffset<DeploymentHistory>(result, pageNumber, _pageSize, resultCount);
-            return pagedResult;
+            return new PagedResponseOffset<DeploymentHistory>(result, pageNumber, _pageSize, resultCount);
         }
 
 		[HttpPost]
@@ -491,11 +489,11 @@ namespace prireNo.Controllers
 
 		private static int? ResolveCertificateIdFromBindingVariables(string bindingsJson, string? mergedVariableSnapshotJson)
 		{
-			var deserialized = JsonNode.Parse(bindingsJson)?.AsArray();
-			if (deserialized == null) return null;
+			var bindings = JsonNode.Parse(bindingsJson)?.AsArray();
+			if (bindings == null) return null;
 
 			string? certificateVariableName = null;
-			foreach (var binding in deserialized)
+			foreach (var binding in bindings)
 			{
 				if (binding?["certificateSource"]?.GetValue<string>() == "variable")
 				{

@@ -9,6 +9,7 @@ using prireNo.DataProtection;
 using prireNo.Filters;
 using prireNo.Models;
 using prireNo.Models.Directory;
+using prireNo.Models.Oidc;
 using prireNo.Models.Settings;
 using prireNo.Services.AuditLog;
 using prireNo.Services.Authorization;
@@ -167,7 +168,7 @@ public class SettingsController : ControllerBase
         {
             LocalEnabled = _configuration.GetSection("LocalAuthSettings").Get<LocalAuthSettings>()?.Enabled ?? true,
             Directory = _configuration.GetSection(DirectorySettings.SectionName).Get<DirectorySettingsDto>() ?? new DirectorySettingsDto(),
-            Oidc = _configuration.GetSection("OidcSettings").Get<OidcSettingsDto>() ?? new OidcSettingsDto()
+            Oidc = _configuration.GetSection(OidcSettings.SectionName).Get<OidcSettingsDto>() ?? new OidcSettingsDto()
         };
         settings.Oidc.ClientSecret = null;
         return settings;
@@ -190,7 +191,7 @@ public class SettingsController : ControllerBase
         {
             ["LocalAuthSettings"] = new LocalAuthSettings { Enabled = model.LocalEnabled },
             [DirectorySettings.SectionName] = model.Directory,
-            ["OidcSettings"] = model.Oidc
+            [OidcSettings.SectionName] = model.Oidc
         });
 
         await _auditLog.LogAsync("Updated", "Settings", "authentication", "Authentication settings",

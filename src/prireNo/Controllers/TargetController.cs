@@ -57,13 +57,13 @@ namespace prireNo.Controllers
             var userId = User.FindFirstValue(ClaimTypes.NameIdentifier);
             if (userId == null) return Forbid();
 
-            HashSet<string>? allowedEnvNames = null;
+            HashSet<string>? allowedEnvIds = null;
             var accessibleEnvIds = await _permissionService.GetAccessibleEnvironmentIdsAsync(userId);
             if (accessibleEnvIds != null)
             {
                 if (accessibleEnvIds.Count == 0) return Forbid();
-                var envNames = await _context.Environments.AsNoTracking().Where(e => accessibleEnvIds.Contains(e.Id)).Select(e => e.Id.ToString()).ToListAsync();
-                allowedEnvNames = envNames.ToHashSet(StringComparer.OrdinalIgnoreCase);
+                var envIds = await _context.Environments.AsNoTracking().Where(e => accessibleEnvIds.Contains(e.Id)).Select(e => e.Id.ToString()).ToListAsync();
+                allowedEnvIds = envIds.ToHashSet(StringComparer.OrdinalIgnoreCase);
             }
 
             if (pageNumber <= 0)
@@ -74,19 +74,17 @@ namespace prireNo.Controllers
             var targetFetched = await _context.Targets.AsNoTracking().Where(x => x.Name.Contains(containsName)).ToListAsync();
 
             // Filter by environment access
-            if (allowedEnvNames != null)
+            if (allowedEnvIds != null)
             {
                 targetFetched = targetFetched.Where(t =>
                     !string.IsNullOrEmpty(t.Environments) &&
-                    t.Environments.Split('|').Any(env => allowedEnvNames.Contains(env)))
+                    t.Environments.Split('|').Any(env => allowedEnvIds.Contains(env)))
                     .ToList();
             }
 
             if (isHealthy == false && isUnavailable == false && isDisabled == false)
             {
-                List<TargetModel> emptyModel = new List<TargetModel>() { };
-                PagedResponseOffset<TargetModel> emptyResponse = new PagedResponseOffset<TargetModel>(emptyModel, pageNumber, _pageSize, 0);
-                return emptyResponse;
+                return new PagedResponseOffset<TargetModel>(new List<TargetModel>(), pageNumber, _pageSize, 0);
             }
 
             if (isDisabled == true)
@@ -158,8 +156,7 @@ namespace prireNo.Controllers
 
                 var totalCount = filteredTargetsList.Count;
                 var paginatedTargetList = filteredTargetsList.OrderBy(x => x.Name).Skip((pageNumber - 1) * _pageSize).Take(_pageSize).ToList();
-                PagedResponseOffset<TargetModel> response = new PagedResponseOffset<TargetModel>(paginatedTargetList, pageNumber, _pageSize, totalCount);
-                return response;
+                return new PagedResponseOffset<TargetModel>(paginatedTargetList, pageNumber, _pageSize, totalCount);
             }
             else if (!string.IsNullOrEmpty(hasRoles) && !string.IsNullOrEmpty(hasEnvironments))
             {
@@ -198,8 +195,7 @@ namespace prireNo.Controllers
 
                 var totalCount = filteredTargetsList.Count;
                 var paginatedTargetList = filteredTargetsList.OrderBy(x => x.Name).Skip((pageNumber - 1) * _pageSize).Take(_pageSize).ToList();
-                PagedResponseOffset<TargetModel> response = new PagedResponseOffset<TargetModel>(paginatedTargetList, pageNumber, _pageSize, totalCount);
-                return response;
+                return new PagedResponseOffset<TargetModel>(paginatedTargetList, pageNumber, _pageSize, totalCount);
             }
             else if (!string.IsNullOrEmpty(hasEnvironments) && string.IsNullOrEmpty(hasRoles))
             {
@@ -232,8 +228,7 @@ namespace prireNo.Controllers
 
                 var totalCount = filteredTargetsList.Count;
                 var paginatedTargetList = filteredTargetsList.OrderBy(x => x.Name).Skip((pageNumber - 1) * _pageSize).Take(_pageSize).ToList();
-                PagedResponseOffset<TargetModel> response = new PagedResponseOffset<TargetModel>(paginatedTargetList, pageNumber, _pageSize, totalCount);
-                return response;
+                return new PagedResponseOffset<TargetModel>(paginatedTargetList, pageNumber, _pageSize, totalCount);
             }
             else if (!string.IsNullOrEmpty(hasRoles) && string.IsNullOrEmpty(hasEnvironments))
             {
@@ -265,8 +260,7 @@ namespace prireNo.Controllers
 
                 var totalCount = filteredTargetsList.Count;
                 var paginatedTargetList = filteredTargetsList.OrderBy(x => x.Name).Skip((pageNumber - 1) * _pageSize).Take(_pageSize).ToList();
-                PagedResponseOffset<TargetModel> response = new PagedResponseOffset<TargetModel>(paginatedTargetList, pageNumber, _pageSize, totalCount);
-                return response;
+                return new PagedResponseOffset<TargetModel>(paginatedTargetList, pageNumber, _pageSize, totalCount);
             }
             throw new InvalidOperationException();
         }
@@ -352,13 +346,13 @@ namespace prireNo.Controllers
                 var accessibleEnvIds = await _permissionService.GetAccessibleEnvironmentIdsAsync(userId);
                 if (accessibleEnvIds != null)
                 {
-                    var envNames = await _context.Environments.AsNoTracking()
+                    var envIds = await _context.Environments.AsNoTracking()
                         .Where(e => accessibleEnvIds.Contains(e.Id))
                         .Select(e => e.Id.ToString())
                         .ToListAsync();
-                    var allowedEnvNames = envNames.ToHashSet(StringComparer.OrdinalIgnoreCase);
-                    var targetEnvNames = target.Environments.Split('|');
-                    if (!targetEnvNames.Any(env => allowedEnvNames.Contains(env)))
+                    var allowedEnvIds = envIds.ToHashSet(StringComparer.OrdinalIgnoreCase);
+                    var targetEnvIds = target.Environments.Split('|');
+                    if (!targetEnvIds.Any(env => allowedEnvIds.Contains(env)))
                         return Forbid();
                 }
             }
@@ -399,8 +393,8 @@ namespace prireNo.Controllers
                     var certificateService = new CertificateService();
                     var certificate = certificateService.LoadCertificate("pelvaRia Server");
 
-                    var thumbPrint = await client.WhatIsYourThumbprintAsync(new ThumbPrintRequest { Thumbprint = certificate.Thumbprint });
-                    if (thumbPrint is null || !thumbPrint.Thumbprint.Equals(target.Thumbprint, StringComparison.OrdinalIgnoreCase))
+                    var thumbprintResponse = await client.WhatIsYourThumbprintAsync(new ThumbPrintRequest { Thumbprint = certificate.Thumbprint });
+                    if (thumbprintResponse is null || !thumbprintResponse.Thumbprint.Equals(target.Thumbprint, StringComparison.OrdinalIgnoreCase))
                     {
                         return BadRequest(new ProblemDetails { Status = 400, Title = "Unable to create a new deployment target.", Detail = "The deployment target responded with a thumbprint that does not match the provided thumbprint." });
                     }
@@ -410,7 +404,7 @@ namespace prireNo.Controllers
                         Health = new Health()
                         {
                             LastChecked = DateTimeOffset.UtcNow,
-                            Status = "Healthy",
+                            Status = HealthTimestamps.StatusHealthy,
                             UnavailableSince = null
                         }
                     };
@@ -427,13 +421,9 @@ namespace prireNo.Controllers
                         Thumbprint = target.Thumbprint
                     };
 
-                    var newEnvironments = target.Environments.Select(x => x.Id);
-                    var newEnvironmentsString = string.Join("|", newEnvironments);
-                    newTarget.Environments = newEnvironmentsString;
+                    newTarget.Environments = string.Join("|", target.Environments.Select(x => x.Id));
 
-                    var newRoles = target.Roles.Select(x => x.Name);
-                    var newRolesString = string.Join("|", newRoles);
-                    newTarget.Roles = newRolesString;
+                    newTarget.Roles = string.Join("|", target.Roles.Select(x => x.Name));
 
                     await _context.Targets.AddAsync(newTarget);
                     await _context.SaveChangesAsync();
@@ -494,14 +484,14 @@ namespace prireNo.Controllers
                     var certificateService = new CertificateService();
                     var certificate = certificateService.LoadCertificate("pelvaRia Server");
 
-                    var thumbPrint = await client.WhatIsYourThumbprintAsync(new ThumbPrintRequest { Thumbprint = certificate.Thumbprint });
-                    if (thumbPrint is null || !thumbPrint.Thumbprint.Equals(updatedModel.Thumbprint, StringComparison.OrdinalIgnoreCase))
+                    var thumbprintResponse = await client.WhatIsYourThumbprintAsync(new ThumbPrintRequest { Thumbprint = certificate.Thumbprint });
+                    if (thumbprintResponse is null || !thumbprintResponse.Thumbprint.Equals(updatedModel.Thumbprint, StringComparison.OrdinalIgnoreCase))
                     {
                         return BadRequest(new ProblemDetails { Status = 400, Title = "Unable to update the deployment target.", Detail = "The deployment target responded with a thumbprint that does not match the expected thumbprint." });
                     }
 
                     var targetDetails = System.Text.Json.JsonSerializer.Deserialize<TargetDetails>(existingTarget.Json);
-                    targetDetails!.Health!.Status = "Healthy";
+                    targetDetails!.Health!.Status = HealthTimestamps.StatusHealthy;
                     targetDetails.Health!.LastChecked = DateTimeOffset.UtcNow;
                     existingTarget.Json = System.Text.Json.JsonSerializer.Serialize(targetDetails);
                 }
@@ -518,13 +508,9 @@ namespace prireNo.Controllers
             existingTarget.Thumbprint = updatedModel.Thumbprint;
             existingTarget.Disabled = updatedModel.Disabled;
 
-            var newEnvironments = updatedModel.Environments.Select(x => x.Id);
-            var newEnvironmentsString = string.Join("|", newEnvironments);
-            existingTarget.Environments = newEnvironmentsString;
+            existingTarget.Environments = string.Join("|", updatedModel.Environments.Select(x => x.Id));
 
-            var newRoles = updatedModel.Roles.Select(x => x.Name);
-            var newRolesString = string.Join("|", newRoles);
-            existingTarget.Roles = newRolesString;
+            existingTarget.Roles = string.Join("|", updatedModel.Roles.Select(x => x.Name));
 
             await _context.SaveChangesAsync();
 

@@ -50,10 +50,9 @@ namespace prireNo.Controllers
                 var roles = target.Roles.Split('|');
                 foreach (var role in roles)
                 {
-                    var tr = new TargetRole() {Name = role};
-                    var tr2 = targetRoles.FirstOrDefault(x => x.Name == role);
-                    if (tr2 == null)
-                        targetRoles.Add(tr);
+                    var existingRole = targetRoles.FirstOrDefault(x => x.Name == role);
+                    if (existingRole == null)
+                        targetRoles.Add(new TargetRole() {Name = role});
                 }
             }
             return targetRoles.OrderBy(x => x.Name);

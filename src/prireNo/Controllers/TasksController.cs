@@ -95,7 +95,7 @@ namespace prireNo.Controllers
                 .OrderByDescending(x => x.Queued)
                 .ToListAsync();
 
-            var awaitingTasks = await _context.Tasks
+            var otherTasks = await _context.Tasks
                 .Where(x => x.State != "Queued" && x.State != "InProgress")
                 .OrderByDescending(x => x.Completed)
                 .ToListAsync();
@@ -103,7 +103,7 @@ namespace prireNo.Controllers
             var allTasks = new List<Task>();
             allTasks.AddRange(inProgressTasks);
             allTasks.AddRange(queuedTasks);
-            allTasks.AddRange(awaitingTasks);
+            allTasks.AddRange(otherTasks);
 
             string userId = User.FindFirstValue(ClaimTypes.NameIdentifier);
             if (userId == null) return Forbid();

@@ -64,8 +64,7 @@ namespace prireNo.Controllers
                     return Forbid();
                 }
 
-                var canView = await this._permissionService.CanViewProjectAsync(userId, task.ProjectId.Value);
-                if (!canView)
+                if (!await this._permissionService.CanViewProjectAsync(userId, task.ProjectId.Value))
                 {
                     return Forbid();
                 }
@@ -73,8 +72,7 @@ namespace prireNo.Controllers
 
             try
             {
-                var log = await this._taskLoggingService.TryGetTaskLog(task.Id);
-                return log;
+                return await this._taskLoggingService.TryGetTaskLog(task.Id);
             }
             catch (Exception)
             {

@@ -50,8 +50,7 @@ public class UsersController : ControllerBase
     {
         var user = await _userManager.GetUserAsync(User);
         if (user is null) return Unauthorized();
-        var dto = await MapToDtoAsync(user, await _userManager.IsLockedOutAsync(user));
-        return Ok(dto);
+        return Ok(await MapToDtoAsync(user, await _userManager.IsLockedOutAsync(user)));
     }
 
     [HttpGet]

@@ -199,10 +199,10 @@ public class HealthCheckWorker : BackgroundService
             if (thumbprint is null || !thumbprint.Thumbprint.Equals(target.Thumbprint, StringComparison.OrdinalIgnoreCase))
             {
                 var unavailableAt = DateTimeOffset.UtcNow;
-                targetInfo.Health!.Status = "Unavailable";
+                targetInfo.Health!.Status = HealthTimestamps.StatusUnavailable;
                 targetInfo.Health.LastChecked = unavailableAt;
                 targetInfo.Health.UnavailableSince = HealthTimestamps.ComputeUnavailableSince(
-                    previousStatus, previousUnavailableSince, "Unavailable", unavailableAt);
+                    previousStatus, previousUnavailableSince, HealthTimestamps.StatusUnavailable, unavailableAt);
                 targetTaskLogEntry.Status = "Failed";
                 targetTaskLogEntry.Ended = DateTimeOffset.UtcNow;
                 targetTaskLogEntry.TaskLogEntryElements.Add(new TaskLogEntryElement()
@@ -216,10 +216,10 @@ public class HealthCheckWorker : BackgroundService
             }
         
             var okAt = DateTimeOffset.UtcNow;
-            targetInfo.Health!.Status = "Healthy";
+            targetInfo.Health!.Status = HealthTimestamps.StatusHealthy;
             targetInfo.Health.LastChecked = okAt;
             targetInfo.Health.UnavailableSince = HealthTimestamps.ComputeUnavailableSince(
-                previousStatus, previousUnavailableSince, "Healthy", okAt);
+                previousStatus, previousUnavailableSince, HealthTimestamps.StatusHealthy, okAt);
             targetTaskLogEntry.Status = "Success";
             targetTaskLogEntry.Ended = DateTimeOffset.UtcNow;
             targetTaskLogEntry.TaskLogEntryElements.AddRange(
@@ -283,10 +283,10 @@ public class HealthCheckWorker : BackgroundService
         catch (Exception e)
         {
             var failedAt = DateTimeOffset.UtcNow;
-            targetInfo.Health!.Status = "Unavailable";
+            targetInfo.Health!.Status = HealthTimestamps.StatusUnavailable;
             targetInfo.Health.LastChecked = failedAt;
             targetInfo.Health.UnavailableSince = HealthTimestamps.ComputeUnavailableSince(
-                previousStatus, previousUnavailableSince, "Unavailable", failedAt);
+                previousStatus, previousUnavailableSince, HealthTimestamps.StatusUnavailable, failedAt);
             targetTaskLogEntry.Status = "Failed";
             targetTaskLogEntry.Ended = DateTimeOffset.UtcNow;
             targetTaskLogEntry.TaskLogEntryElements.Add(new TaskLogEntryElement()
