@@ -348,8 +348,7 @@ namespace prireNo
                     var printPlaintext = args.Contains("-print-plaintext");
 
                     Console.Error.WriteLine("Generating master key...");
-                    var keyGenerator = new CipherKeyGenerator();
-                    keyGenerator = GeneratorUtilities.GetKeyGenerator("AES256");
+                    var keyGenerator = GeneratorUtilities.GetKeyGenerator("AES256");
                     var keyBytes = keyGenerator.GenerateKey();
                     var masterKey = Convert.ToBase64String(keyBytes);
 
@@ -450,8 +449,7 @@ namespace prireNo
                 Console.WriteLine("pelvaRia Server will now proceed to generate the master key.");
 
                 Console.WriteLine("Generating master key...");
-                var keyGenerator = new CipherKeyGenerator();
-                keyGenerator = GeneratorUtilities.GetKeyGenerator("AES256");
+                var keyGenerator = GeneratorUtilities.GetKeyGenerator("AES256");
                 var keyBytes = keyGenerator.GenerateKey();
                 var masterKey = Convert.ToBase64String(keyBytes);
 
@@ -484,13 +482,13 @@ namespace prireNo
                     {
                         CommentHandling = System.Text.Json.JsonCommentHandling.Skip
                     });
-                    var chStr = jsonObj?["ConnectionStrings"]?["pelvaRia"]?.GetValue<string>();
-                    if (!string.IsNullOrWhiteSpace(chStr)
-                        && !prireNo.Services.ConnectionStringProtection.IsProtected(chStr))
+                    var connectionString = jsonObj?["ConnectionStrings"]?["pelvaRia"]?.GetValue<string>();
+                    if (!string.IsNullOrWhiteSpace(connectionString)
+                        && !prireNo.Services.ConnectionStringProtection.IsProtected(connectionString))
                     {
                         Console.WriteLine("Plaintext connection string detected; encrypting with DPAPI...");
-                        var encryptedCh = prireNo.Services.ConnectionStringProtection.Encrypt(chStr);
-                        jsonObj["ConnectionStrings"]["pelvaRia"] = encryptedCh;
+                        var encryptedConnectionString = prireNo.Services.ConnectionStringProtection.Encrypt(connectionString);
+                        jsonObj["ConnectionStrings"]["pelvaRia"] = encryptedConnectionString;
                         File.WriteAllText(appSettingsPath, jsonObj.ToJsonString(new System.Text.Json.JsonSerializerOptions { WriteIndented = true }));
                         Console.WriteLine("Connection string encrypted and saved to appsettings.json.");
                     }

@@ -47,8 +47,7 @@ namespace prireNo.Filters
                 return;
             }
 
-            Boolean enabled = await _maintenanceMode.IsEnabledAsync();
-            if (!enabled)
+            if (!await _maintenanceMode.IsEnabledAsync())
             {
                 return;
             }

@@ -135,9 +135,9 @@ namespace prireNo.BackgroundWorkers.AuditLogArchive
 
                                     try
                                     {
-                                        using var failScope = _serviceProvider.CreateScope();
-                                        var failContext = failScope.ServiceProvider.GetRequiredService<pelvariaContext>();
-                                        await ScheduleNextArchiveTask(failContext, stoppingToken);
+                                        using var scheduleScope = _serviceProvider.CreateScope();
+                                        var scheduleContext = scheduleScope.ServiceProvider.GetRequiredService<pelvariaContext>();
+                                        await ScheduleNextArchiveTask(scheduleContext, stoppingToken);
                                     }
                                     catch (Exception scheduleEx)
                                     {
@@ -212,8 +212,7 @@ namespace prireNo.BackgroundWorkers.AuditLogArchive
 
                         foreach (var entry in batch)
                         {
-                            var json = System.Text.Json.JsonSerializer.Serialize(entry, JsonOptions);
-                            await writer.WriteLineAsync(json);
+                            await writer.WriteLineAsync(System.Text.Json.JsonSerializer.Serialize(entry, JsonOptions));
                         }
 
                         lastId = batch[^1].Id;

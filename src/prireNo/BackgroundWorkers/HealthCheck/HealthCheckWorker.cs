@@ -58,10 +58,7 @@ public class HealthCheckWorker : BackgroundService
                     var inProgressHealthCheckTask = await context.Tasks.Where(x => x.State == "InProgress" && x.Name == "Health" && x.Started != default).OrderBy(x => x.Queued).FirstOrDefaultAsync(stoppingToken);
                     if (inProgressHealthCheckTask is not null)
                     {
-                        var now = DateTimeOffset.UtcNow;
-                        var started = inProgressHealthCheckTask.Started;
-                        var timespan = now.Subtract(started!.Value);
-                        var seconds = timespan.TotalSeconds;
+                        var seconds = DateTimeOffset.UtcNow.Subtract(inProgressHealthCheckTask.Started!.Value).TotalSeconds;
                         if (seconds > 300)
                         {
                             inProgressHealthCheckTask.State = "Failed";
@@ -100,8 +97,8 @@ public class HealthCheckWorker : BackgroundService
                             TaskLogEntryElements = []
                         };
                         
-                        var cls = new CertificateService();
-                        var cert = cls.LoadCertificate("pelvaRia Server")!;
+                        var certificateService = new CertificateService();
+                        var cert = certificateService.LoadCertificate("pelvaRia Server")!;
 
                         var results = await Task.WhenAll(targets.Select(target => CheckTargetAsync(target, cert.Thumbprint, queuedHealthCheckTask.Id, stoppingToken)));
 
@@ -115,10 +112,10 @@ public class HealthCheckWorker : BackgroundService
 
                         queuedHealthCheckTask.Completed = DateTimeOffset.UtcNow;
                         
-                        var errors = targetTaskLog.TaskLogEntryChildren.Any(x => x.Status == "Failed");
-                        targetTaskLog.Status = errors ? "Failed" : "Success";
+                        var anyFailed = targetTaskLog.TaskLogEntryChildren.Any(x => x.Status == "Failed");
+                        targetTaskLog.Status = anyFailed ? "Failed" : "Success";
                         
-                        queuedHealthCheckTask.State = errors ? "Failed" : "Success";
+                        queuedHealthCheckTask.State = anyFailed ? "Failed" : "Success";
                         queuedHealthCheckTask.DurationInSeconds = Convert.ToInt32((queuedHealthCheckTask.Completed.Value - queuedHealthCheckTask.Started.Value).TotalSeconds);
                         await context.SaveChangesAsync(stoppingToken);
                     
@@ -169,7 +166,6 @@ public class HealthCheckWorker : BackgroundService
         var previousStatus = targetInfo.Health?.Status;
         var previousUnavailableSince = targetInfo.Health?.UnavailableSince;
         
-        var pin = serverThumbprint;
         var handler = new HttpClientHandler
         {
             ServerCertificateCustomValidationCallback = (message, cert, chain, errors) =>
@@ -184,15 +180,15 @@ public class HealthCheckWorker : BackgroundService
 
         try
         {
-            var uptimeTask = client.WhatIsYourUpTimeAsync(new UpTimeRequest() { Thumbprint = pin }, cancellationToken: ct).ResponseAsync;
-            var thumbprintTask = client.WhatIsYourThumbprintAsync(new ThumbPrintRequest() { Thumbprint = pin }, cancellationToken: ct).ResponseAsync;
-            var diskSpaceTask = client.HowMuchAvailableDiskSpaceDoYouHaveAsync(new AvailableDiskSpaceRequest() { Thumbprint = pin }, cancellationToken: ct).ResponseAsync;
-            var osVersionTask = client.OSVersionAsync(new OSVersionRequest() { Thumbprint = pin }, cancellationToken: ct).ResponseAsync;
-            var identityTask = client.IdentityAsync(new IdentityRequest() { Thumbprint = pin }, cancellationToken: ct).ResponseAsync;
-            var isLocalAdminTask = client.IsLocalAdminAsync(new IsLocalAdministratorRequest() { Thumbprint = pin }, cancellationToken: ct).ResponseAsync;
-            var hostnameTask = client.HostnameAsync(new HostnameRequest() { Thumbprint = pin }, cancellationToken: ct).ResponseAsync;
-            var frameworkTask = client.FrameworkAsync(new FrameworkRequest() { Thumbprint = pin }, cancellationToken: ct).ResponseAsync;
-            var agentVersionTask = client.AgentVersionAsync(new AgentVersionRequest() { Thumbprint = pin }, cancellationToken: ct).ResponseAsync;
+            var uptimeTask = client.WhatIsYourUpTimeAsync(new UpTimeRequest() { Thumbprint = serverThumbprint }, cancellationToken: ct).ResponseAsync;
+            var thumbprintTask = client.WhatIsYourThumbprintAsync(new ThumbPrintRequest() { Thumbprint = serverThumbprint }, cancellationToken: ct).ResponseAsync;
+            var diskSpaceTask = client.HowMuchAvailableDiskSpaceDoYouHaveAsync(new AvailableDiskSpaceRequest() { Thumbprint = serverThumbprint }, cancellationToken: ct).ResponseAsync;
+            var osVersionTask = client.OSVersionAsync(new OSVersionRequest() { Thumbprint = serverThumbprint }, cancellationToken: ct).ResponseAsync;
+            var identityTask = client.IdentityAsync(new IdentityRequest() { Thumbprint = serverThumbprint }, cancellationToken: ct).ResponseAsync;
+            var isLocalAdminTask = client.IsLocalAdminAsync(new IsLocalAdministratorRequest() { Thumbprint = serverThumbprint }, cancellationToken: ct).ResponseAsync;
+            var hostnameTask = client.HostnameAsync(new HostnameRequest() { Thumbprint = serverThumbprint }, cancellationToken: ct).ResponseAsync;
+            var frameworkTask = client.FrameworkAsync(new FrameworkRequest() { Thumbprint = serverThumbprint }, cancellationToken: ct).ResponseAsync;
+            var agentVersionTask = client.AgentVersionAsync(new AgentVersionRequest() { Thumbprint = serverThumbprint }, cancellationToken: ct).ResponseAsync;
         
             await Task.WhenAll(uptimeTask, thumbprintTask, diskSpaceTask, osVersionTask, identityTask, isLocalAdminTask, hostnameTask, frameworkTask, agentVersionTask);
             var thumbprint = await thumbprintTask;

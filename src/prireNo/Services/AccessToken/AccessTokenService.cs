@@ -1,3 +1,4 @@
+using prireNo.Authentication;
 using prireNo.Data.Models;
 using prireNo.Interfaces;
 using prireNo.Models;
@@ -134,7 +135,7 @@ public class AccessTokenService : IAccessTokenService
             new(ClaimTypes.Name, user.UserName ?? string.Empty),
         };
 
-        var identity = new ClaimsIdentity(claims, "PersonalAccessToken");
+        var identity = new ClaimsIdentity(claims, PersonalAccessTokenHandler.SchemeName);
         return new ClaimsPrincipal(identity);
     }
 

@@ -3,6 +3,7 @@ using prireNo.Data.Models;
 using prireNo.Interfaces;
 using prireNo.Models.Process;
 using prireNo.Services.Certificate;
+using prireNo.Services.Validation;
 using Grpc.Core;
 using System.Text.Json;
 using Google.Protobuf;
@@ -36,7 +37,7 @@ public class AgentService : IAgentService
     private static int ResolveTimeoutSeconds(int raw, int defaultSeconds)
     {
         if (raw <= 0) return defaultSeconds;
-        return Math.Clamp(raw, 1, 3600);
+        return Math.Clamp(raw, 1, ProcessValidator.MaxTimeoutSeconds);
     }
 
     /// <summary>
@@ -142,7 +143,7 @@ public class AgentService : IAgentService
         var certificateService = new CertificateService();
         var certificate = certificateService.LoadCertificate("pelvaRia Server");
 
-        var response = await client.ExtractPackageAsync(new PackageExtractRequest
+        return await client.ExtractPackageAsync(new PackageExtractRequest
         {
             Thumbprint = certificate.Thumbprint,
             PackageName = package.FileName,
@@ -152,8 +153,6 @@ public class AgentService : IAgentService
             ReleaseVersion = releaseVersion,
             ProjectName = projectName
         });
-
-        return response;
     }
 
     public async Task<VariableSubstitutionResponse> SubstituteVariables(string targetHostname, int targetPort, string targetThumbprint, string variablesSnapshot, Package package, Step step, string decryptionKey, Data.Models.Environment environment, int deploymentId, string releaseVersion, string projectName)
@@ -164,7 +163,7 @@ public class AgentService : IAgentService
         var certificateService = new CertificateService();
         var certificate = certificateService.LoadCertificate("pelvaRia Server");
 
-        var response = await client.SubstituteVariablesAsync(new VariableSubstitutionRequest
+        return await client.SubstituteVariablesAsync(new VariableSubstitutionRequest
         {
             Thumbprint = certificate.Thumbprint,
             DecryptionKey = decryptionKey,
@@ -178,8 +177,6 @@ public class AgentService : IAgentService
             ReleaseVersion = releaseVersion,
             ProjectName = projectName
         });
-
-        return response;
     }
 
     public async Task<SetIISPropertiesResponse> SetIISProperties(string targetHostname, int targetPort, string targetThumbprint, Package package, ActionProperties actionProperties, int deploymentId, string releaseVersion, string projectName, int timeoutSecondsPerPhase)
@@ -190,7 +187,7 @@ public class AgentService : IAgentService
         var certificateService = new CertificateService();
         var certificate = certificateService.LoadCertificate("pelvaRia Server");
 
-        var response = await client.SetIISPropertiesAsync(new SetIISPropertiesRequest
+        return await client.SetIISPropertiesAsync(new SetIISPropertiesRequest
         {
             Thumbprint = certificate.Thumbprint,
             PackageName = package.FileName,
@@ -202,8 +199,6 @@ public class AgentService : IAgentService
             ProjectName = projectName,
             TimeoutSecondsPerPhase = ResolveTimeoutSeconds(timeoutSecondsPerPhase, defaultSeconds: 60),
         });
-
-        return response;
     }
 
     public async Task<ExecutePowerShellScriptResponse> ExecutePowerShellScript(
@@ -240,8 +235,7 @@ public class AgentService : IAgentService
             }
         }
 
-        var response = await client.ExecutePowerShellScriptAsync(request);
-        return response;
+        return await client.ExecutePowerShellScriptAsync(request);
     }
 
     public async Task<InstallCertificateResponse> InstallCertificate(
@@ -261,7 +255,7 @@ public class AgentService : IAgentService
         var certificateService = new CertificateService();
         var certificate = certificateService.LoadCertificate("pelvaRia Server");
 
-        var response = await client.InstallCertificateAsync(new InstallCertificateRequest
+        return await client.InstallCertificateAsync(new InstallCertificateRequest
         {
             Thumbprint = certificate.Thumbprint,
             CertificateData = Google.Protobuf.ByteString.CopyFrom(certificateData),
@@ -271,8 +265,6 @@ public class AgentService : IAgentService
             ReleaseVersion = releaseVersion,
             ProjectName = projectName
         });
-
-        return response;
     }
 
     /// <summary>
@@ -316,8 +308,7 @@ public class AgentService : IAgentService
             LogRequestBody = resolvedProperties.ActionHttpLogRequestBody,
         };
 
-        var response = await client.ExecuteHttpRequestAsync(request);
-        return response;
+        return await client.ExecuteHttpRequestAsync(request);
     }
 
     public async Task<ConfigTransformResponse> TransformConfigurationFiles(
@@ -338,7 +329,7 @@ public class AgentService : IAgentService
         var certificateService = new CertificateService();
         var certificate = certificateService.LoadCertificate("pelvaRia Server");
 
-        var response = await client.TransformConfigurationFilesAsync(new ConfigTransformRequest
+        return await client.TransformConfigurationFilesAsync(new ConfigTransformRequest
         {
             Thumbprint = certificate.Thumbprint,
             EnvironmentName = environmentName,
@@ -351,7 +342,5 @@ public class AgentService : IAgentService
             ReleaseVersion = releaseVersion,
             ProjectName = projectName
         });
-
-        return response;
     }
 }

@@ -19,7 +19,7 @@ namespace prireNo.Services.Authorization
         private readonly IMemoryCache _cache;
         private const string CachePrefix = "UserPermissions_";
         private static readonly TimeSpan CacheDuration = TimeSpan.FromMinutes(5);
-        private static CancellationTokenSource _cacheResetToken = new CancellationTokenSource();
+        private static CancellationTokenSource _cacheResetTokenSource = new CancellationTokenSource();
 
         public PermissionService(pelvariaContext context, IMemoryCache cache)
         {
@@ -98,7 +98,7 @@ namespace prireNo.Services.Authorization
 
             var cacheOptions = new MemoryCacheEntryOptions()
                 .SetAbsoluteExpiration(CacheDuration)
-                .AddExpirationToken(new CancellationChangeToken(_cacheResetToken.Token));
+                .AddExpirationToken(new CancellationChangeToken(_cacheResetTokenSource.Token));
 
             _cache.Set(cacheKey, permissions, cacheOptions);
             return permissions;
@@ -212,9 +212,9 @@ namespace prireNo.Services.Authorization
         /// </summary>
         public void InvalidateCacheAll()
         {
-            _cacheResetToken.Cancel();
-            _cacheResetToken.Dispose();
-            _cacheResetToken = new CancellationTokenSource();
+            _cacheResetTokenSource.Cancel();
+            _cacheResetTokenSource.Dispose();
+            _cacheResetTokenSource = new CancellationTokenSource();
         }
 
         private static HashSet<string> ExpandRoleHierarchy(string role)

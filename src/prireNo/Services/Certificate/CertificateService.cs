@@ -76,10 +76,7 @@ namespace prireNo.Services.Certificate
 
             using var ms = new MemoryStream();
             store.Save(ms, password.ToCharArray(), random);
-            var convertedCertificate =
-                new X509Certificate2(ms.ToArray(), password, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
-
-            return convertedCertificate;
+            return new X509Certificate2(ms.ToArray(), password, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
         }
 
         public void SaveCertificate(X509Certificate2 certificate)

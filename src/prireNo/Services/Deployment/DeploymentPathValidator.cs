@@ -45,13 +45,13 @@ public static class DeploymentPathValidator
         var lines = value.ReplaceLineEndings().Split(Environment.NewLine);
         for (var i = 0; i < lines.Length; i++)
         {
-            var t = lines[i].Trim();
-            if (t.Length == 0)
+            var line = lines[i].Trim();
+            if (line.Length == 0)
             {
                 continue;
             }
 
-            if (!IsSafeRelativePath(t))
+            if (!IsSafeRelativePath(line))
             {
                 return i + 1;
             }
@@ -75,13 +75,13 @@ public static class DeploymentPathValidator
         var lines = value.ReplaceLineEndings().Split(Environment.NewLine);
         for (var i = 0; i < lines.Length; i++)
         {
-            var t = lines[i].Trim();
-            if (t.Length == 0)
+            var line = lines[i].Trim();
+            if (line.Length == 0)
             {
                 continue;
             }
 
-            var parts = t.Split("=>", 2, StringSplitOptions.TrimEntries);
+            var parts = line.Split("=>", 2, StringSplitOptions.TrimEntries);
             if (parts.Length != 2)
             {
                 return i + 1;

@@ -381,38 +381,38 @@ public class DeploymentService : IDeploymentService
             $"{package.PackageIdentification}.{package.Version}{Path.GetExtension(package.FileName)}");
         var deployment = run.Deployment;
         var version = run.Context.ReleaseVersion;
-        var project = run.Context.ProjectName;
+        var projectName = run.Context.ProjectName;
 
         return async (target, log) =>
         {
-            var upload = await _agentService.UploadPackage(target.Hostname, target.Port, target.Thumbprint, package.FileName, packagePath, deployment.Id, version, project);
+            var upload = await _agentService.UploadPackage(target.Hostname, target.Port, target.Thumbprint, package.FileName, packagePath, deployment.Id, version, projectName);
             if (!Record(log, upload.Success, upload.ErrorMessage, $"Package {package.FileName} uploaded.")) return false;
 
-            var extract = await _agentService.ExtractPackage(target.Hostname, target.Port, target.Thumbprint, package, deployment.Id, version, project);
+            var extract = await _agentService.ExtractPackage(target.Hostname, target.Port, target.Thumbprint, package, deployment.Id, version, projectName);
             if (!Record(log, extract.Success, extract.ErrorMessage, $"Files extracted: {extract.FilesExtracted}")) return false;
 
             if (!string.IsNullOrWhiteSpace(properties.ActionPackageSubstituteVariablesInFiles))
             {
                 var substitute = await _agentService.SubstituteVariables(target.Hostname, target.Port, target.Thumbprint,
-                    deployment.Release.VariableSnapshotJson ?? "{}", package, step, run.MasterKey.Value, deployment.Environment, deployment.Id, version, project);
+                    deployment.Release.VariableSnapshotJson ?? "{}", package, step, run.MasterKey.Value, deployment.Environment, deployment.Id, version, projectName);
                 if (!Record(log, substitute.Success, substitute.ErrorMessage, $"Files with variables substituted: {substitute.FilesProcessed}")) return false;
             }
 
             if (properties.ActionPackageAutomaticallyRunConfigurationTransformationFiles || !string.IsNullOrWhiteSpace(properties.ActionPackageAdditionalTransforms))
             {
                 var transform = await _agentService.TransformConfigurationFiles(target.Hostname, target.Port, target.Thumbprint, deployment.Environment.Name,
-                    properties.ActionPackageAutomaticallyRunConfigurationTransformationFiles, properties.ActionPackageAdditionalTransforms ?? "", package, deployment.Id, version, project);
+                    properties.ActionPackageAutomaticallyRunConfigurationTransformationFiles, properties.ActionPackageAdditionalTransforms ?? "", package, deployment.Id, version, projectName);
                 if (!Record(log, transform.Success, transform.ErrorMessage, $"Files transformed: {transform.FilesTransformed}", transform.Details)) return false;
             }
 
             foreach (var certificate in certificates)
             {
                 var install = await _agentService.InstallCertificate(target.Hostname, target.Port, target.Thumbprint, certificate.Data, certificate.Password,
-                    certificate.Format, deployment.Id, version, project);
+                    certificate.Format, deployment.Id, version, projectName);
                 if (!Record(log, install.Success, install.ErrorMessage, $"Certificate '{certificate.Name}' installed: {install.InstalledThumbprint}")) return false;
             }
 
-            var iis = await _agentService.SetIISProperties(target.Hostname, target.Port, target.Thumbprint, package, properties, deployment.Id, version, project,
+            var iis = await _agentService.SetIISProperties(target.Hostname, target.Port, target.Thumbprint, package, properties, deployment.Id, version, projectName,
                 properties.ActionIisTimeoutSeconds);
             return Record(log, iis.Success, iis.ErrorMessage, iis.SuccessMessage);
         };
