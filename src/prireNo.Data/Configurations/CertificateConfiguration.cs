@@ -8,8 +8,8 @@ public class CertificateConfiguration : IEntityTypeConfiguration<Certificate>
 {
     public void Configure(EntityTypeBuilder<Certificate> builder)
     {
-        var c = builder.HasKey(e => e.Id);
-        c.HasName("PK_Certificate");
+        var primaryKey = builder.HasKey(e => e.Id);
+        primaryKey.HasName("PK_Certificate");
 
         builder.HasIndex(e => e.Thumbprint, "IX_Certificate_Thumbprint");
     }
