@@ -7,10 +7,10 @@ namespace prireNo.DataProtection
     public static class DataProtectionUtility
     {
         /// <summary>
-        /// Entschlüsselt einen DPAPI-verschlüsselten Schlüssel.
+        /// Decrypts a DPAPI-encrypted key.
         /// </summary>
-        /// <param name="dpapiEncryptedMasterKey">Base64-String des verschlüsselten Schlüssels.</param>
-        /// <returns>Der unverschlüsselte Klartext (z. B. Base64).</returns>
+        /// <param name="dpapiEncryptedMasterKey">Base64 string of the encrypted key.</param>
+        /// <returns>The decrypted plaintext (e.g. Base64).</returns>
         public static string DecryptMasterKeyViaDPAPI(string dpapiEncryptedMasterKey)
         {
             byte[] protectedBytes = Convert.FromBase64String(dpapiEncryptedMasterKey);
