@@ -99,6 +99,8 @@ public class CertificateLibraryTests : IDisposable
         Assert.InRange(added.NotAfter, DateTimeOffset.UtcNow.AddYears(2).AddDays(-1), DateTimeOffset.UtcNow.AddYears(2).AddDays(1));
         using var certificate = X509CertificateLoader.LoadPkcs12(await client.GetByteArrayAsync($"{Url}/{added.Id}/download"), null);
         Assert.Equal(256, certificate.GetECDsaPublicKey()!.KeySize);
+        Assert.Equal(X509KeyUsageFlags.DigitalSignature, certificate.Extensions.OfType<X509KeyUsageExtension>().Single().KeyUsages);
+        Assert.Equal("CN=\"web, O=Other\"", (await SelfSignedAsync(client, "web, O=Other")).Subject); // separators stay in the common name
     }
 
     [Fact]
@@ -199,6 +201,7 @@ public class CertificateLibraryTests : IDisposable
         Assert.Contains("only one of", await Refused(Upload(Pfx("a.test", "p"), "p", ("CreateSelfSigned", "true"))));
         Assert.Contains("CommonName is required", await Refused(Form(("CreateSelfSigned", "true"))));
         Assert.Contains("could not be loaded", await Refused(Upload(Pfx("a.test", "right"), "wrong")));
+        Assert.Contains("could not be loaded", await Refused(Form(("CertificateText", "neither PEM nor base64!"))));
         Assert.Contains("ValidityYears", await Refused(Form(("CreateSelfSigned", "true"), ("CommonName", "a.test"), ("ValidityYears", "101"))));
         using var context = server.Database.CreateContext();
         Assert.Empty(context.Certificates);

@@ -123,6 +123,9 @@ public class ProjectTests(ProjectsDatabase host) : IClassFixture<ProjectsDatabas
         Assert.Null((await client.GetFromJsonAsync<Data.Models.Project>($"/api/Project/{id}"))!.Logo);
         Assert.Contains("\"Logo renamed\"", await client.GetStringAsync("/api/Project"));
 
+        await host.AddProjectAsync("Logo taken");
+        Assert.Equal(HttpStatusCode.BadRequest, (await PutProjectAsync(client, project, "Logo taken")).StatusCode);
+
         project.Id = 9999;
         Assert.Equal(HttpStatusCode.BadRequest, (await PutProjectAsync(client, project, "Missing")).StatusCode);
     }

@@ -86,7 +86,8 @@ public class TargetTests : IClassFixture<TargetHost>
 
         var summary = await client.GetFromJsonAsync<JsonElement>($"/api/Target/Summary/Environment?environmentId={environmentId}");
         Assert.Equal((1, 1, 1, 3), (summary.GetProperty("healthy").GetInt32(), summary.GetProperty("unavailable").GetInt32(), summary.GetProperty("disabled").GetInt32(), summary.GetProperty("total").GetInt32()));
-        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/api/Target/Summary")).StatusCode);
+        var all = await client.GetFromJsonAsync<JsonElement>("/api/Target/Summary");
+        Assert.Equal(all.GetProperty("healthy").GetInt32() + all.GetProperty("unavailable").GetInt32() + all.GetProperty("disabled").GetInt32(), all.GetProperty("total").GetInt32());
         var noRoles = await UserClients.CreateUserClientAsync(server, "summarynoroles", null);
         Assert.Equal(HttpStatusCode.Forbidden, (await noRoles.GetAsync("/api/Target/Summary")).StatusCode);
     }

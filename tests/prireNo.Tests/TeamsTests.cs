@@ -53,6 +53,7 @@ public class TeamsTests(ClassHost<TeamsTests> fixture) : IClassFixture<ClassHost
         Assert.Equal(400, await admin.PostAsJsonAsync("/api/Teams", new { name = " " }).Code());
         Assert.Equal(201, await admin.PostAsJsonAsync("/api/Teams", new { name = "Bravo", description = "b" }).Code());
         Assert.Equal(409, await admin.PostAsJsonAsync("/api/Teams", new { name = "Bravo" }).Code());
+        Assert.Equal(409, await admin.PostAsJsonAsync("/api/Teams", new { name = " Bravo " }).Code());
     }
 
     [Fact]
@@ -62,6 +63,7 @@ public class TeamsTests(ClassHost<TeamsTests> fixture) : IClassFixture<ClassHost
 
         Assert.Equal("Cannot rename system teams.", await admin.PutAsJsonAsync($"/api/Teams/{await SystemTeamAsync("everyone")}", new { name = "All" }).Body());
         Assert.Equal(409, await admin.PutAsJsonAsync($"/api/Teams/{id}", new { name = "Taken" }).Code());
+        Assert.Equal(409, await admin.PutAsJsonAsync($"/api/Teams/{id}", new { name = " Taken " }).Code());
         Assert.Equal(200, await admin.PutAsJsonAsync($"/api/Teams/{id}", new { name = "Charlie 2", description = "renamed" }).Code());
         Assert.Equal("Charlie 2", (await admin.GetJsonAsync($"/api/Teams/{id}")).Text("name"));
     }
@@ -85,6 +87,9 @@ public class TeamsTests(ClassHost<TeamsTests> fixture) : IClassFixture<ClassHost
         Assert.Equal(400, await admin.PostAsJsonAsync($"/api/Teams/{await SystemTeamAsync("everyone")}/members", new { userIds = new[] { user } }).Code());
         Assert.Equal(200, await admin.PostAsJsonAsync($"/api/Teams/{id}/members", new { userIds = new[] { user } }).Code());
         Assert.Equal(1, (await admin.GetJsonAsync($"/api/Teams/{id}")).GetProperty("memberCount").GetInt32());
+        var twice = await CreateUserAsync(admin, "echo.twice");
+        Assert.Equal(200, await admin.PostAsJsonAsync($"/api/Teams/{id}/members", new { userIds = new[] { twice, twice } }).Code());
+        Assert.Equal(2, (await admin.GetJsonAsync($"/api/Teams/{id}")).GetProperty("memberCount").GetInt32());
         Assert.Equal(204, await admin.DeleteAsync($"/api/Teams/{id}/members/{user}").Code());
         Assert.Equal(404, await admin.DeleteAsync($"/api/Teams/{id}/members/{user}").Code());
     }

@@ -567,8 +567,9 @@ public class CertificateLibraryController : ControllerBase
 			return Encoding.UTF8.GetBytes(text);
 		}
 
-		// Assume base64
-		return Convert.FromBase64String(text);
+		// Assume base64; text that is neither decodes to no bytes, which no format loads
+		var bytes = new byte[text.Length];
+		return Convert.TryFromBase64String(text, bytes, out var length) ? bytes[..length] : [];
 	}
 
 	/// <summary>
@@ -638,12 +639,14 @@ public class CertificateLibraryController : ControllerBase
 	internal static (byte[] bytes, X509Certificate2 cert) GenerateSelfSignedCertificate(string commonName, ECCurve curve, int validityYears)
 	{
 		using var ecdsa = ECDsa.Create(curve);
-		var subject = new X500DistinguishedName($"CN={commonName}");
+		var subjectBuilder = new X500DistinguishedNameBuilder();
+		subjectBuilder.AddCommonName(commonName);
+		var subject = subjectBuilder.Build();
 		var request = new CertificateRequest(subject, ecdsa, HashAlgorithmName.SHA256);
 		request.CertificateExtensions.Add(
 			new X509BasicConstraintsExtension(false, false, 0, false));
 		request.CertificateExtensions.Add(
-			new X509KeyUsageExtension(X509KeyUsageFlags.KeyEncipherment | X509KeyUsageFlags.DigitalSignature, false));
+			new X509KeyUsageExtension(X509KeyUsageFlags.DigitalSignature, false));
 		request.CertificateExtensions.Add(
 			new X509SubjectKeyIdentifierExtension(request.PublicKey, false));
 

@@ -57,7 +57,7 @@ namespace prireNo.Controllers
       var uptime = DateTime.UtcNow - ServerStartedUtc;
 
       // GC and process information.
-      var process = Process.GetCurrentProcess();
+      using var process = Process.GetCurrentProcess();
 
       var gcInfo = GC.GetGCMemoryInfo();
       var workingSet = process.WorkingSet64;

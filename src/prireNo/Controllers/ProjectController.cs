@@ -262,6 +262,16 @@ public class ProjectController : ControllerBase
             });
         }
 
+        if (await _context.Projects.AnyAsync(x => x.Name.Equals(updatedModel.Name) && x.Id != updatedModel.Id))
+        {
+            return BadRequest(new ProblemDetails
+            {
+                Status = StatusCodes.Status400BadRequest,
+                Title = "Unable to modify a project.",
+                Detail = "A project with the same name already exists."
+            });
+        }
+
         existingProject.Name = updatedModel.Name;
         existingProject.Description = updatedModel.Description;
         existingProject.ProjectGroupId = updatedModel.ProjectGroupId;

@@ -285,7 +285,7 @@ namespace prireNo.Controllers
             summary.Healthy = await healthy.CountAsync();
             summary.Disabled = await disabled.CountAsync();
             summary.Unavailable = await unavailable.CountAsync();
-            summary.Total = healthy.Count() + unavailable.Count();
+            summary.Total = summary.Healthy + summary.Unavailable + summary.Disabled;
             summary.WithoutEnvironment = await _context.Targets.CountAsync(x => x.Environments == null || x.Environments == "");
             summary.WithoutRole = await _context.Targets.CountAsync(x => x.Roles == null || x.Roles == "");
             return summary;
@@ -434,7 +434,7 @@ namespace prireNo.Controllers
 
                     return CreatedAtAction("Get", new { id = newTarget.Id }, newTarget);
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (ex is not DbUpdateException)
                 {
                     _logger.LogError("Unable to create a new deployment target. Exception: " + ex);
                     return BadRequest(new ProblemDetails { Status = 400, Title = "Unable to create a new deployment target.", Detail = "The deployment target failed to respond to handshake request." });

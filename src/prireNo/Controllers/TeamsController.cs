@@ -124,7 +124,7 @@ public class TeamsController : ControllerBase
         if (string.IsNullOrWhiteSpace(request.Name))
             return BadRequest("Team name is required.");
 
-        var exists = await _context.Teams.AnyAsync(t => t.Name == request.Name);
+        var exists = await _context.Teams.AnyAsync(t => t.Name == request.Name.Trim());
         if (exists)
             return Conflict($"A team named '{request.Name}' already exists.");
 
@@ -174,7 +174,7 @@ public class TeamsController : ControllerBase
         if (string.IsNullOrWhiteSpace(request.Name))
             return BadRequest("Team name is required.");
 
-        var nameConflict = await _context.Teams.AnyAsync(t => t.Name == request.Name && t.Id != id);
+        var nameConflict = await _context.Teams.AnyAsync(t => t.Name == request.Name.Trim() && t.Id != id);
         if (nameConflict)
             return Conflict($"A team named '{request.Name}' already exists.");
 
@@ -237,6 +237,7 @@ public class TeamsController : ControllerBase
             .ToHashSetAsync();
 
         var newMembers = request.UserIds
+            .Distinct()
             .Where(uid => !existingMemberUserIds.Contains(uid))
             .Select(uid => new TeamMember
             {

@@ -212,9 +212,8 @@ namespace prireNo.Services.Authorization
         /// </summary>
         public void InvalidateCacheAll()
         {
-            _cacheResetTokenSource.Cancel();
-            _cacheResetTokenSource.Dispose();
-            _cacheResetTokenSource = new CancellationTokenSource();
+            // swapped atomically and not disposed: a concurrent request may still read the old source's token
+            Interlocked.Exchange(ref _cacheResetTokenSource, new CancellationTokenSource()).Cancel();
         }
 
         private static HashSet<string> ExpandRoleHierarchy(string role)

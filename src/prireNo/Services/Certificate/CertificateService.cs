@@ -90,7 +90,7 @@ namespace prireNo.Services.Certificate
 
         public X509Certificate2? LoadCertificate(string subject)
         {
-            var store = new X509Store("pelvaRia", Location);
+            using var store = new X509Store("pelvaRia", Location);
             try
             {
                 store.Open(OpenFlags.OpenExistingOnly);

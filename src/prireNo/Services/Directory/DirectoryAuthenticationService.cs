@@ -57,7 +57,7 @@ public class DirectoryAuthenticationService : IDirectoryAuthenticationService
                     return new DirectoryAuthResult { Succeeded = false };
                 }
 
-                var user = UserPrincipal.FindByIdentity(principalContext, username);
+                using var user = UserPrincipal.FindByIdentity(principalContext, username);
                 var samAccountName = user?.SamAccountName ?? username;
 
                 var groupNames = new List<string>();
